@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Controls;
+using System.Windows;
+using System.Windows.Documents;
+
+namespace CommonRegister.Views.ViewControls
+{
+    /// <summary>
+    /// TextBlock that rebuilds its Inlines from Text. Phrases in RichTexts become their own runs
+    /// and keep their handlers. The text around them becomes plain CtlRichText pieces.
+    /// </summary>
+    public class CtlRichTextBlock : TextBlock
+    {
+        /// <summary>
+        /// This Text is separate from TextBlock.Text. What shows on screen comes only from the
+        /// Inlines that GenerateText builds.
+        /// </summary>
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
+
+        public static readonly DependencyProperty TextProperty =
+            DependencyProperty.Register("Text", typeof(string), typeof(CtlRichTextBlock), new PropertyMetadata(string.Empty, TextPropertyChangedCallback));
+
+        public RichTextCollection RichTexts
+        {
+            get { return (RichTextCollection)GetValue(RichTextsProperty); }
+            set { SetValue(RichTextsProperty, value); }
+        }
+
+        public static readonly DependencyProperty RichTextsProperty =
+            DependencyProperty.Register("RichTexts", typeof(RichTextCollection), typeof(CtlRichTextBlock), new PropertyMetadata(null));
+
+
+        public CtlRichTextBlock()
+        {
+            // The collection is created per instance. A default in the property metadata would be
+            // one collection shared by every instance.
+            RichTexts = new RichTextCollection();
+            Loaded -= new RoutedEventHandler(RichTextBlock_Loaded);
+            Loaded += new RoutedEventHandler(RichTextBlock_Loaded);
+        }
+
+        /// <summary>
+        /// Only items already in RichTexts at load time get subscribed. Removing the handler before
+        /// adding it keeps repeated Loaded events from attaching it twice.
+        /// </summary>
+        void RichTextBlock_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (RichTexts != null && RichTexts.Count > 0)
+            {
+                foreach (var richText in RichTexts)
+                {
+                    richText.DecorationTextChangedEvent -= new EventHandler(RichTexts_DecorationTextChangedEvent);
+                    richText.DecorationTextChangedEvent += new EventHandler(RichTexts_DecorationTextChangedEvent);
+                }
+            }
+            GenerateText();
+        }
+
+        private void RichTexts_DecorationTextChangedEvent(object sender, EventArgs e)
+        {
+            // The rebuild is queued on the dispatcher, so it runs after the property change has
+            // finished.
+            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+            {
+                GenerateText();
+            }));
+        }
+
+        /// <summary>
+        /// Uses the first case-insensitive match of each phrase. The match is then masked with '^'
+        /// of equal length, so a later phrase cannot match there and indexes stay valid.
+        /// </summary>
+        private void GenerateText2()
+        {
+            try
+            {
+                var generateText = Text;
+                Dictionary<int, CtlRichText> runDic = new Dictionary<int, CtlRichText>();
+                foreach (var item in RichTexts)
+                {
+                    var decorationStr = item.DecorationText;
+                    var index = generateText.IndexOf(decorationStr, StringComparison.CurrentCultureIgnoreCase);
+                    if (index >= 0)
+                    {
+                        var startIndex = index;
+                        var count = decorationStr.Length;
+                        item.StartIndex = startIndex;
+                        item.Length = count;
+                        // A repeated start index throws. The catch then leaves Inlines unchanged,
+                        // because they are cleared only after this loop.
+                        runDic.Add(startIndex, item);
+
+                        generateText = generateText.Remove(startIndex, count);
+                        generateText = generateText.Insert(startIndex, new string('^', item.DecorationText.Length));
+                    }
+                }
+                if (runDic.Count > 0)
+                {
+                    // Example: Text "Go to A or B" with phrases "A" and "B" gives keys 6 and 11.
+                    // The runs are "Go to ", A, " or ", B. Nothing trails, because 11 + 1 equals
+                    // the length, 12.
+                    runDic = runDic.OrderBy(o => o.Key).ToDictionary(o => o.Key, p => p.Value);
+                    Inlines.Clear();
+                    for (int i = 0; i < runDic.Count; i++)
+                    {
+                        var key = runDic.ElementAt(i).Key;
+                        if (i == 0)
+                        {
+                            if (key != 0)
+                            {
+                                AddRunText(generateText, 0, key);
+                            }
+                        }
+                        else if (i > 0)
+                        {
+                            var startIndex = runDic.ElementAt(i - 1).Key + runDic.ElementAt(i - 1).Value.Length;
+                            var count = key - startIndex;
+                            AddRunText(generateText, startIndex, count);
+                        }
+
+                        var dic = runDic.ElementAt(i);
+                        dic.Value.DataContext = this.DataContext;
+                        Inlines.Add(dic.Value);
+                        if (i == runDic.Count - 1)
+                        {
+                            var currentLength = key + dic.Value.Length;
+                            if (currentLength < generateText.Length)
+                            {
+                                var lastCount = generateText.Length - currentLength;
+                                AddRunText(generateText, currentLength, lastCount);
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+
+            }
+        }
+
+        private CtlRichText NewRichText(string text, int startIndex, int count, bool isDecoration)
+        {
+            CtlRichText richText = new CtlRichText();
+            richText.BeginInit();
+            richText.StartIndex = startIndex;
+            richText.Length = count;
+            richText.DecorationText = text.Substring(startIndex, count);
+            richText.EndInit();
+            richText.DataContext = this.DataContext;
+            return richText;
+        }
+
+        private void AddRunText(string text, int startIndex, int count)
+        {
+            Run run = new Run();
+            run.Text = text.Substring(startIndex, count);
+
+            Inlines.Add(run);
+        }
+
+        /// <summary>
+        /// Every inline becomes a CtlRichText. Example: "Visit center or log in" with phrases
+        /// "center" and "log in" splits into "Visit " and " or ". Ordered by start, the runs are 0
+        /// "Visit ", 6 "center", 12 " or ", 16 "log in".
+        /// </summary>
+        private void GenerateText()
+        {
+            try
+            {
+                var generateText = Text;
+                string[] strRegex = Text.Split(RichTexts.Select(p => p.DecorationText).ToArray(), StringSplitOptions.RemoveEmptyEntries);
+                Dictionary<int, CtlRichText> runDic = new Dictionary<int, CtlRichText>();
+
+                foreach (var item in RichTexts)
+                {
+                    item.DataContext = this.DataContext;
+                    // Empty phrases are skipped. Replace throws on an empty old value.
+                    if (!string.IsNullOrEmpty(item.DecorationText) && generateText.Contains(item.DecorationText))
+                    {
+                        item.StartIndex = generateText.IndexOf(item.DecorationText);
+                        item.Length = item.DecorationText.Length;
+                        // Only the first occurrence of a phrase gets a run, but Replace masks
+                        // every occurrence.
+                        runDic.Add(item.StartIndex, item);
+
+                        generateText = generateText.Replace(item.DecorationText, new string('^', item.DecorationText.Length));
+                    }
+                }
+
+                int index = 0;
+                int count = strRegex.Length;
+                foreach (string p in strRegex)
+                {
+                    if (generateText.Contains(p))
+                    {
+                        CtlRichText richText = new CtlRichText();
+                        richText.BeginInit();
+                        richText.StartIndex = generateText.IndexOf(p);
+                        richText.Length = p.Length;
+                        richText.DecorationText = p;
+                        richText.EndInit();
+                        // A start index that is already taken throws. The catch leaves the
+                        // existing Inlines in place, since Clear comes later.
+                        runDic.Add(richText.StartIndex, richText);
+
+                        index++;
+                        if (index != count && p == " ")
+                        {
+                            continue;
+                        }
+                        else
+                        {
+                            if (index == count)
+                            {
+                                generateText = generateText.Replace(p, new string('^', p.Length));
+                                generateText = generateText.Replace(" ", new string('^', p.Length));
+                            }
+                            else
+                            {
+                                generateText = generateText.Replace(p, new string('^', p.Length));
+                            }
+                        }
+                    }
+                    
+                }
+
+                // Dictionary order is not guaranteed, so entries are sorted by start index to keep
+                // the inlines in Text order.
+                runDic = runDic.OrderBy(o => o.Key).ToDictionary(o => o.Key, p => p.Value);
+                
+                Inlines.Clear();
+                foreach (var item in runDic)
+                {
+                    item.Value.DataContext = this.DataContext;
+                    Inlines.Add(item.Value);
+                }
+            }
+            catch (Exception)
+            {
+                
+            }
+        }
+
+        /// <summary>
+        /// Text changes rebuild at once. Loaded also rebuilds, which covers Text set before
+        /// RichTexts was filled.
+        /// </summary>
+        private static void TextPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            CtlRichTextBlock richTB = d as CtlRichTextBlock;
+            if (richTB != null)
+            {
+                richTB.GenerateText();
+            }
+        }
+    }
+}

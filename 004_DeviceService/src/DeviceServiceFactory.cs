@@ -1,0 +1,30 @@
+using System;
+
+namespace DeviceService
+{
+    public class DeviceServiceFactory
+    {
+        public DeviceServiceFactory()
+        {
+        }
+
+        /// <summary>
+        /// serviceName goes to Type.GetType, so a type outside the calling assembly or mscorlib
+        /// needs its assembly-qualified name.
+        /// </summary>
+        public IDeviceService GetInstance(string serviceName)
+        {
+            try
+            {
+                // An unknown name makes Type.GetType return null, so the resulting error is not
+                // the TypeLoadException caught below.
+                return (IDeviceService)Activator.CreateInstance(Type.GetType(serviceName));
+            }
+            catch (System.TypeLoadException ex)
+            {
+                Console.WriteLine("I dont know this kind of device,exception caught - {0}", ex.Message);
+            }
+            return null;
+        }
+    }
+}

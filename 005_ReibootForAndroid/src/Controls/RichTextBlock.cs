@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Timers;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Threading;
+using ReibootForAndroid.Helper;
+
+namespace ReibootForAndroid.Controls
+{
+    public class RichTextBlock : TextBlock
+    {
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
+
+        public static readonly DependencyProperty TextProperty =
+            DependencyProperty.Register(
+                "Text",
+                typeof(string),
+                typeof(RichTextBlock),
+                new PropertyMetadata(string.Empty, TextPropertyChangedCallback));
+
+        protected RichTextCollection RichTexts { get; set; } = new RichTextCollection();
+
+        protected System.Timers.Timer _timer = new System.Timers.Timer(50) { AutoReset = false };
+        public RichTextBlock()
+        {
+             _timer.Elapsed += OnTimer;
+
+
+            Loaded -= RichTextBlock_Loaded;
+            Loaded += RichTextBlock_Loaded;
+        }
+
+        private void Item_DecorationTextChangedEvent(object sender, EventArgs e)
+        {
+            UpdateGenerate();
+        }
+
+        private static void TextPropertyChangedCallback(DependencyObject d,
+            DependencyPropertyChangedEventArgs e)
+        {
+            var richTextBlock = d as RichTextBlock;
+            if (richTextBlock != null)
+            {
+                richTextBlock.UpdateGenerate();
+            }
+        }
+
+        private void RichTextBlock_Loaded(object sender, RoutedEventArgs e)
+        {
+            RichTexts.Clear();
+            foreach (var item in Inlines)
+            {
+                if (item is RichText)
+                {
+                    RichTexts.Add(item as RichText);
+                    (item as RichText).DecorationTextChangedEvent -= Item_DecorationTextChangedEvent;
+                    (item as RichText).DecorationTextChangedEvent += Item_DecorationTextChangedEvent;
+                }
+            }
+            GenerateText();
+        }
+
+        public void GenerateText()
+        {
+            try
+            {
+
+                if (RichTexts.Count == 0)
+                {
+                    return;
+                }
+
+                var text = Text;
+                // The plain pieces between phrases; adjacent phrases would leave empty pieces,
+                // which are dropped. Example: "Click here now" with phrase "here" gives "Click "
+                // and " now", placed at 0 and 10 around "here" at 6.
+                var mulPartString = Text.Split(RichTexts.Select(p => p.DecorationText).ToArray(), StringSplitOptions.RemoveEmptyEntries);
+                Dictionary<int, RichText> indexs = new Dictionary<int, RichText>();
+                foreach (var item in RichTexts)
+                {
+                    if (!string.IsNullOrEmpty(item.DecorationText))
+                    {
+                        item.Length = item.DecorationText.Length;
+                        while (text.Contains(item.DecorationText))
+                        {
+                            int idx = text.IndexOf(item.DecorationText);
+                            // A WPF inline can belong to only one collection, so each repeat
+                            // occurrence gets the object returned by TransExpV2.Trans, with its
+                            // own start index.
+                            if (indexs.ContainsValue(item))
+                            {
+                                RichText tmp = TransExpV2<RichText, RichText>.Trans(item);
+                                tmp.StartIndex = idx;
+                                indexs.Add(idx, tmp);
+                            }
+                            else
+                            {
+                                item.StartIndex = idx;
+                                indexs.Add(idx, item);
+
+                            }
+
+                            // Overwrite the match with the same number of '^' characters so the
+                            // next IndexOf finds the following occurrence, later phrases cannot
+                            // match inside it, and all positions stay aligned with Text.
+                            text = text.Remove(idx, item.Length).Insert(idx, new string('^', item.DecorationText.Length));
+
+                        }
+                    }
+
+                }
+
+                // When no phrase occurs in Text, the existing inlines are left unchanged.
+                if (indexs.Count == 0)
+                {
+                    return;
+                }
+                foreach (var unObservedText in mulPartString)
+                {
+                    // Only the first unmasked occurrence is claimed, so a repeated plain piece is
+                    // claimed once per split entry.
+                    if (text.Contains(unObservedText))
+                    {
+                        var idx = text.IndexOf(unObservedText);
+                        RichText rt = new RichText();
+                        rt.BeginInit();
+                        rt.StartIndex = idx;
+                        rt.Length = unObservedText.Length;
+                        rt.DecorationText = unObservedText;
+                        rt.EndInit();
+                        indexs.Add(rt.StartIndex, rt);
+                        text = text.Remove(idx, unObservedText.Length).Insert(idx, new string('^', unObservedText.Length));
+                    }
+                }
+
+                // Runs must be added in text order.
+                indexs = indexs.OrderBy(o => o.Key).ToDictionary(o => o.Key, p => p.Value);
+
+                this.Inlines.Clear();
+
+                foreach (var item in indexs)
+                {
+                    item.Value.DataContext = this.DataContext;
+                    this.Inlines.Add(item.Value);
+                }
+            }
+            catch (Exception ex)
+            {
+
+                throw ex;
+            }
+        }
+
+        public void UpdateGenerate()
+        {
+            // Restarting pushes the single 50 ms shot back, so a burst of changes rebuilds once.
+            if (_timer.Enabled)
+            {
+                _timer.Enabled = false;
+            }
+            _timer.Start();
+        }
+
+        protected void OnTimer(Object sender, System.Timers.ElapsedEventArgs e)
+        {
+            // Elapsed runs on a pool thread; inlines may only be changed on the dispatcher thread.
+            Application.Current.Dispatcher.BeginInvoke(
+                DispatcherPriority.Normal,
+                new Action(() =>
+                {
+                    GenerateText();
+                }));
+        }
+    }
+}
