@@ -14,7 +14,7 @@ internal class StringConverter
         // A capacity of 8 or more at offset 20 means the text lives in a heap buffer whose pointer
         // is the first field; otherwise it sits inline.
         if (8 <= *(uint*)((byte*)src + 20)) {
-            temp2 = (char16_t*)(*(int*)src);
+            temp2 = (char16_t*)(*(nint*)src);
         }
         return new string((wchar_t*)temp2);
     }
@@ -31,7 +31,7 @@ internal class StringConverter
         for (uint count = 0; count < size; count++) {
             sbyte* temp2 = (sbyte*)src;
             if (16 <= *(uint*)((byte*)src + 20)) {
-                temp2 = (sbyte*)(*(int*)src);
+                temp2 = (sbyte*)(*(nint*)src);
             }
             buffer[count] = (byte)temp2[count];
         }

@@ -153,6 +153,24 @@ namespace RepairService
       m_DownloadingTaskCTS.Cancel();
     }
 
+    public unsafe bool StartRepairDevice(string firmwareDir, bool bShowWindow)
+    {
+      // The native engine takes the unpacked firmware folder as a wide C string.
+      fixed (char* dir = firmwareDir) {
+        return Module1.StartRepair(dir, bShowWindow);
+      }
+    }
+
+    public void StartCheckRepairFinish()
+    {
+      // A cancelled source cannot start a task, so every start stops a running check and polls on
+      // a new one; the check can thus start again after a failure or StopCheckRepairFinish.
+      m_RepairingTaskCTS.Cancel();
+      m_RepairingTaskCTS = new System.Threading.CancellationTokenSource();
+      System.Threading.CancellationToken token = m_RepairingTaskCTS.Token;
+      new System.Threading.Tasks.Task(() => CheckRepairFinishThread(token), token).Start(System.Threading.Tasks.TaskScheduler.Default);
+    }
+
     public void StopCheckRepairFinish()
     {
       m_RepairingTaskCTS.Cancel();
@@ -191,6 +209,25 @@ namespace RepairService
       }
     }
 
+    private void CheckRepairFinishThread(System.Threading.CancellationToken token)
+    {
+      while (!token.IsCancellationRequested) {
+        _RepairSamSungState repairStatic = Module1.GetRepairStatic();
+        // SUCCESS stands while the flash runs; the flash has ended only when the progress is 100.
+        if (_RepairSamSungState.REPAIRSTATE_SUCCESS == repairStatic && Module1.GetRepairProgress() < 100) {
+          repairStatic = _RepairSamSungState.REPAIRSTATE_REPAIRING;
+        }
+        RepairModeChangedEventArg repairModeChangedEventArg = new RepairModeChangedEventArg();
+        repairModeChangedEventArg.repairState = (int)repairStatic;
+        GetInstance().OnRepairSystemEvent(this, repairModeChangedEventArg);
+        // Only a running repair is polled on; success, failure or no repair at all ends the check.
+        if (_RepairSamSungState.REPAIRSTATE_REPAIRING != repairStatic) {
+          return;
+        }
+        System.Threading.Thread.Sleep(500);
+      }
+    }
+
     protected virtual void Dispose(bool disposing)
     {
     }
@@ -212,5 +249,7 @@ public enum RepairDeviceState : int
     REPAIRSTATE_SUCCESS = -3,
     REPAIRSTATE_FAIL = -2,
     REPAIRSTATE_REPAIRING = -1,
+    // A download-mode count of exactly one phone.
+    IN_DOWNLOAD_MODE = 1,
 }
 }
