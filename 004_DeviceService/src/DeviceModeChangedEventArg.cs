@@ -3,7 +3,7 @@ using System;
 namespace DeviceService
 {
     /// <summary>
-    /// Values count up from NONE at -1, so NORMAL is 0 and FASTBOOT is 7; OnDeviceModeChanged casts
+    /// Values count up from NONE at -1, so NORMAL is 0 and FASTBOOT is 6; OnDeviceModeChanged casts
     /// these to int, so keep the order.
     /// </summary>
     public enum DeviceState
@@ -28,7 +28,19 @@ namespace DeviceService
         //手机没有授权
         ENUM_DEVICR_STATE_UNAUTHORIZED,
 
-        ENUM_DEVICE_STATE_FASTBOOT
+        ENUM_DEVICE_STATE_FASTBOOT,
+
+        // The names the program (005) uses for the same states.
+        Normal = ENUM_DEVICE_STATE_NORMAL,
+        ADB = ENUM_DEVICE_STATE_NORMAL,
+        DEVICE = ENUM_DEVICE_STATE_NORMAL,
+        NO_CONNECT = ENUM_DEVICR_STATE_NO_CONNECT,
+        OnlyOneDevice = ENUM_DEVICR_STATE_NO_CONNECT,
+        DOWNLOADING = ENUM_DEVICR_STATE_NO_CONNECT,
+        UsbDebugOff = ENUM_DEVICR_STATE_DEBUGING_NOT_OPEN,
+        NoAuthorised = ENUM_DEVICR_STATE_UNAUTHORIZED,
+        Fastboot = ENUM_DEVICE_STATE_FASTBOOT,
+        FASTBOOT = ENUM_DEVICE_STATE_FASTBOOT
     };
     public class DeviceModeChangedEventArg
     {

@@ -16,9 +16,9 @@ namespace DeviceService
         {
             try
             {
-                // An unknown name makes Type.GetType return null, so the resulting error is not
-                // the TypeLoadException caught below.
-                return (IDeviceService)Activator.CreateInstance(Type.GetType(serviceName));
+                // Type.GetType throws TypeLoadException when the name does not resolve; that case
+                // is logged and yields null.
+                return (IDeviceService)Activator.CreateInstance(Type.GetType(serviceName, true));
             }
             catch (System.TypeLoadException ex)
             {
