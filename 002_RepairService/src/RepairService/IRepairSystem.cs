@@ -8,7 +8,8 @@ namespace RepairService
     public interface IRepairSystem
     {
         /// <summary>
-        /// Subscribers receive download-mode count changes from the background poll.
+        /// Subscribers receive download-mode count changes from the background poll, and repair
+        /// states (negative) from the finish check.
         /// </summary>
         event RepairSystemEventHander RepairSystemEvent;
 
