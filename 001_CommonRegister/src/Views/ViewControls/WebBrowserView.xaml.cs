@@ -1,5 +1,4 @@
 using CommonRegister.Models.HttpJsons;
-using CommonRegister.Properties;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -53,7 +52,7 @@ namespace CommonRegister.Views.ViewControls
             this.Dispatcher.Invoke(new Action(() =>
             {
                 var doc = this.browser.Document;
-                var htmlDoc = doc as mshtml.HTMLDocument;
+                dynamic htmlDoc = doc;
                 // Shows the error state when there is no HTML document or when the page title
                 // equals one of the two error-page titles listed.
                 if (htmlDoc == null || htmlDoc.nameProp == "无法访问此页" || htmlDoc.nameProp == "导航已取消")

@@ -1,0 +1,9 @@
+namespace CommonRegister.ViewModels
+{
+    interface ILogonViewModel
+    {
+        bool IsRegisted { get; }
+
+        void AutoLogon();
+    }
+}

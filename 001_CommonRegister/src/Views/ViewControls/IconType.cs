@@ -1,0 +1,8 @@
+namespace CommonRegister.Views.ViewControls
+{
+    public enum IconType
+    {
+        Success,
+        Failed
+    }
+}
