@@ -1,5 +1,4 @@
 using CommonRegister.Helpers;
-using ReibootForAndroid.Globalization;
 using ReibootForAndroid.Models;
 using System;
 using System.Windows;
