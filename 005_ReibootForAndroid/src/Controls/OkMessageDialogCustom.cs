@@ -99,7 +99,7 @@ namespace ReibootForAndroid.Controls
         /// <summary>
         /// 自定义messagebox对话框，只有一个确定按钮
         /// </summary>
-        public static MessageBoxResult ShowMessage(string text, string title, MessageBoxButton boxButton, MessageBoxImage boxImage)
+        public static MessageBoxResult ShowMessage(string text, string title = "", MessageBoxButton boxButton = MessageBoxButton.OK, MessageBoxImage boxImage = MessageBoxImage.None)
         {
             var dialog = new OkMessageDialogCustom()
             {

@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace ReibootForAndroid.Dialog
+{
+    /// <summary>
+    /// Tells that the program's files were modified; the program ends after it.
+    /// </summary>
+    public partial class AntiCrackDialog : Window
+    {
+        public AntiCrackDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}
