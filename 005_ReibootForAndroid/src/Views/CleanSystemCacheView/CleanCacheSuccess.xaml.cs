@@ -3,9 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using AppService.Component;
 using AppService.Core;
-using ReibootForAndroid.SecurityCall;
 using ReibootForAndroid.Manager;
-using ReibootForAndroid.Utils;
 using TSCommon;
 using ReibootForAndroid.Properties;
 using ReibootForAndroid.Controls;
@@ -51,7 +49,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
         /// </summary>
         private void btn_share_Click(object sender, RoutedEventArgs e)
         {
-            ProductLink.Instance().JumpLink(ProductLinkType.ShareLink, "Facebook");
+            ToolkitConfigHelper.Instance().JumpLink(ProductLinkType.ShareLink, "Facebook");
         }
     }
 }

@@ -3,7 +3,6 @@ using AppService;
 using AppService.Core;
 using ReibootForAndroid.Controls;
 using ReibootForAndroid.Manager;
-using ReibootForAndroid.SecurityCall;
 using ReibootForAndroid.ViewModel;
 using System.Threading;
 using System.Threading.Tasks;
@@ -11,7 +10,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using TS.UI.Controls;
-using TS.UI.Controls.Message;
 using DeviceService;
 using System.Windows.Input;
 
@@ -41,6 +39,8 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
             InitializeComponent();
             methodService = IoC.Get<IPublicMethod>();
             vmbService = IoC.Get<CleanCacheViewModel>();
+            // The progress bar and the stop button show the view model's values.
+            DataContext = vmbService;
 
             ShowStatus = true;
             // Leaving the page is blocked while cleaning. CanNavigate is set back to true when the
@@ -249,7 +249,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
             // must be used on the UI thread.
             TempTask.ContinueWith((p) =>
             {
-                Core.Execute.OnUIThread(() =>
+                AppService.Core.Execute.OnUIThread(() =>
                 {
                     CanNavigate = true;
 

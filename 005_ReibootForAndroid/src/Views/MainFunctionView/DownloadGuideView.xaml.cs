@@ -1,6 +1,4 @@
 using DeviceService;
-using RegisterAndLog;
-using ReibootForAndroid.Launch;
 using ReibootForAndroid.ViewModel;
 using System.Windows;
 using System.Windows.Controls;

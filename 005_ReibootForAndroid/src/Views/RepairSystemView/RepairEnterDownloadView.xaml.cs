@@ -55,7 +55,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
         }
         private void textDownloadModeHelp_Click()
         {
-            ProductsLinkConfig.Instance().JumpLink(ProductLinkType.RecoveryMode, "DownloadModel");
+            ToolkitConfigHelper.Instance().JumpLink(ProductLinkType.RecoveryMode, "DownloadModel");
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
 
         private void RichText_Click()
         {
-            ProductsLinkConfig.Instance().JumpLink(ProductLinkType.CustomerCenter, string.Empty);
+            ToolkitConfigHelper.Instance().JumpLink(ProductLinkType.CustomerCenter, string.Empty);
         }
 
         private void PageBase_Loaded(object sender, RoutedEventArgs e)

@@ -2,6 +2,7 @@ using AppService.Component;
 using AppService.Core;
 using ReibootForAndroid.Controls;
 using ReibootForAndroid.Database;
+using ReibootForAndroid.Dialog;
 using ReibootForAndroid.Manager;
 using ReibootForAndroid.ViewModel;
 using System;
@@ -9,6 +10,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
+using TS.UI.Presentations;
 
 namespace ReibootForAndroid.Views.RepairSystemView
 {
@@ -322,6 +324,25 @@ namespace ReibootForAndroid.Views.RepairSystemView
             }
         }
 
+
+        /// <summary>
+        /// The "device not listed" link: lets the user send the device's brand, name and model.
+        /// </summary>
+        public RelayCommand MoreDeviceCommand
+        {
+            get
+            {
+                return new RelayCommand(p =>
+                {
+                    var dialog = new SendDeviceInfoDialog
+                    {
+                        Owner = Application.Current.MainWindow,
+                        WindowStartupLocation = WindowStartupLocation.CenterOwner
+                    };
+                    dialog.ShowDialog();
+                });
+            }
+        }
 
         /// <summary>
         /// 跳转下载方法

@@ -1,10 +1,7 @@
 using AppService.Core;
 using DeviceService;
-using DownloadDemo;
 using DownloadDemo.Helper;
-using DownloadDemo.Modal;
 using ReibootForAndroid.Controls;
-using ReibootForAndroid.Global;
 using ReibootForAndroid.Manager;
 using ReibootForAndroid.Models;
 using ReibootForAndroid.ViewModel;
@@ -41,6 +38,8 @@ namespace ReibootForAndroid.Views.RepairSystemView
         {
             InitializeComponent();
             vm = AppService.Core.IoC.Get<RepairingSystemViewModel>();
+            // The progress text shows the view model's RepairPbValue.
+            DataContext = vm;
             ShowStatus = true;
                         // The user stays on this page until the flow ends. Every exit path sets
                         // CanNavigate back to true just before it calls GoToPage.
