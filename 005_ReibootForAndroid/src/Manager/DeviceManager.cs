@@ -44,7 +44,30 @@ namespace ReibootForAndroid.Manager
         private DeviceServiceAndroid m_service;
         private readonly AndroidDevice m_currentDevice = new AndroidDevice() { State = DeviceState.NO_CONNECT };
 
-        public event DeviceChangeEventHandler DeviceModePropertyChanged;
+        private DeviceChangeEventHandler m_deviceModePropertyChanged;
+
+        /// <summary>
+        /// The service reports only changes, so a page that starts listening is told the current
+        /// state at once.
+        /// </summary>
+        public event DeviceChangeEventHandler DeviceModePropertyChanged
+        {
+            add
+            {
+                lock (m_lock)
+                {
+                    m_deviceModePropertyChanged += value;
+                }
+                value(this, new DeviceModeEventArg(m_currentDevice.State, m_currentDevice.Info));
+            }
+            remove
+            {
+                lock (m_lock)
+                {
+                    m_deviceModePropertyChanged -= value;
+                }
+            }
+        }
 
         public static DeviceManager GetInstance()
         {
@@ -89,7 +112,7 @@ namespace ReibootForAndroid.Manager
             m_currentDevice.Info = e.DeviceInfo;
             m_currentDevice.ECID = e.DeviceInfo != null ? e.DeviceInfo.SerialNumber : null;
             m_currentDevice.State = state;
-            DeviceModePropertyChanged?.Invoke(this, new DeviceModeEventArg(state, e.DeviceInfo));
+            m_deviceModePropertyChanged?.Invoke(this, new DeviceModeEventArg(state, e.DeviceInfo));
         }
     }
 }
