@@ -13,5 +13,14 @@ namespace ReibootForAndroid.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:5080")]
+        public string FirmwareServerUrl {
+            get {
+                return ((string)(this["FirmwareServerUrl"]));
+            }
+        }
     }
 }

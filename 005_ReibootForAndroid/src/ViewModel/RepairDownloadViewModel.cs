@@ -298,7 +298,9 @@ namespace ReibootForAndroid.ViewModel
             {
                 return new RelayCommand((p) =>
                 {
-                   
+                    // The page reads IsDownloading once Download returns, to tell a stop from a failure.
+                    IsDownloading = false;
+                    Web.Stop();
                 });
             }
         }
