@@ -37,6 +37,8 @@ namespace Security.Tests.Account
 
         public void Dispose()
         {
+            // Logon clears UserInfo after any result but Success; the tests call its work only.
+            LogonAccountViewModel.Instance.ViewData.UserInfo = null;
             _server.Stop();
         }
 
