@@ -17,7 +17,6 @@ namespace AppService.Component
     public class LanguageInfo
     {
         public string Culture { get; set; }
-        public Uri Source { get; set; }
     }
 
     public class LanguageChangedEventArgs : EventArgs
@@ -64,7 +63,7 @@ namespace AppService.Component
             merged.Remove(current);
             merged.Add(dictionary);
             current = dictionary;
-            CurrentInfo = new LanguageInfo() { Culture = dictionary["CultureName"] as string, Source = file };
+            CurrentInfo = new LanguageInfo() { Culture = dictionary["CultureName"] as string };
             LanguageChangedEvent?.Invoke(this, new LanguageChangedEventArgs(CurrentInfo));
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for the vendor's web helpers (TS.Common.Helper): WebSiteHelper opens an address in the
 // default browser. EmbeddedPurchaseHelper belongs to billing, which is not rebuilt: embedded purchase
-// is hidden, so the web store link is used (only a test's own call may set otherwise).
+// is hidden, so the web store link is used.
 using System;
 using System.Diagnostics;
 
@@ -23,6 +23,9 @@ namespace TS.Common.Helper
 
     public static class EmbeddedPurchaseHelper
     {
-        public static bool IsNeedHideEmbeddedPurchase { get; set; } = true;
+        public static bool IsNeedHideEmbeddedPurchase
+        {
+            get { return true; }
+        }
     }
 }
