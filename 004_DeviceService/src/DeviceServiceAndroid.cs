@@ -91,10 +91,10 @@ namespace DeviceService
                 var connectDeviceToken = m_connectDeviceTaskCTS.Token;
                 // This token is also used by InstallApk, so cancelling it also stops install tasks
                 // not yet started.
-                Task.Factory.StartNew(ConnectDeviceThread, null, connectDeviceToken);
+                Task.Factory.StartNew(ConnectDeviceThread, null, connectDeviceToken, TaskCreationOptions.LongRunning, TaskScheduler.Default);
 
                 var debugListenToken = m_debugListenTaskCTS.Token;
-                Task.Factory.StartNew(DebugingModeListenThread, null, debugListenToken);
+                Task.Factory.StartNew(DebugingModeListenThread, null, debugListenToken, TaskCreationOptions.LongRunning, TaskScheduler.Default);
             }
             return 1;
         }

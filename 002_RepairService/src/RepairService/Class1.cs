@@ -144,7 +144,7 @@ namespace RepairService
       if (!m_bThreadExist) {
         m_bThreadExist = true;
         System.Threading.CancellationToken token = m_DownloadingTaskCTS.Token;
-        new System.Threading.Tasks.Task((System.Action)CheckDownloadingThread, token).Start(System.Threading.Tasks.TaskScheduler.Default);
+        new System.Threading.Tasks.Task((System.Action)CheckDownloadingThread, token, System.Threading.Tasks.TaskCreationOptions.LongRunning).Start(System.Threading.Tasks.TaskScheduler.Default);
       }
     }
 
@@ -168,7 +168,7 @@ namespace RepairService
       m_RepairingTaskCTS.Cancel();
       m_RepairingTaskCTS = new System.Threading.CancellationTokenSource();
       System.Threading.CancellationToken token = m_RepairingTaskCTS.Token;
-      new System.Threading.Tasks.Task(() => CheckRepairFinishThread(token), token).Start(System.Threading.Tasks.TaskScheduler.Default);
+      new System.Threading.Tasks.Task(() => CheckRepairFinishThread(token), token, System.Threading.Tasks.TaskCreationOptions.LongRunning).Start(System.Threading.Tasks.TaskScheduler.Default);
     }
 
     public void StopCheckRepairFinish()

@@ -1,7 +1,6 @@
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using DeviceService;
 using ReibootForAndroid.Manager;
 using RepairService;
@@ -17,13 +16,6 @@ namespace Security.Tests.App
     /// </summary>
     public class ManagerTests
     {
-        public ManagerTests()
-        {
-            // The services' poll threads never end and each holds a pool thread; without spare
-            // threads a service started later (here or in another test) waits to be polled.
-            ThreadPool.SetMinThreads(64, 64);
-        }
-
         [Fact]
         public void CurrentDeviceFollowsThePhoneThroughNormalFastbootAndUnplug()
         {
