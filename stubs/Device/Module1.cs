@@ -127,14 +127,15 @@ public static unsafe class Module1
 
     /// <summary>
     /// Flashes the unpacked firmware in firmwareDir onto the one phone in download mode; false when
-    /// the engine is not started or no phone is in download mode. The status is SUCCESS while the
-    /// flash runs, FAIL when the folder is missing or empty.
+    /// the engine is not started or no phone is in download mode, and the status is then FAIL. The
+    /// status is SUCCESS while the flash runs, FAIL when the folder is missing or empty.
     /// </summary>
     public static bool StartRepair(char* firmwareDir, bool bShowWindow)
     {
         string dir = new string(firmwareDir);
         lock (SimulatedPhone.Lock) {
             if (!s_repairInit || SimulatedPhone.Mode != PhoneMode.Download) {
+                SimulatedPhone.RepairState = _RepairSamSungState.REPAIRSTATE_FAIL;
                 return false;
             }
             bool hasFirmware = Directory.Exists(dir) && Directory.EnumerateFileSystemEntries(dir).Any();

@@ -41,7 +41,7 @@ namespace Security.Tests.App
         }
 
         [Fact]
-        public void RepairManagerForwardsDownloadModeCountAndRepairProgressToSuccess()
+        public void RepairManagerForwardsDownloadModeCountAndRepairProgressToSuccessThenARefusedStartAsFailure()
         {
             SimulatedPhone.FlashMilliseconds = 400;
             SimulatedPhone.Plug(PhoneMode.Download, "samsung", "SM-G950F", "9", "R58M1234567");
@@ -68,6 +68,15 @@ namespace Security.Tests.App
                     return reported.Contains(RepairModeState.REPAIR_SUCCESS);
                 }));
                 Assert.True(progressed);
+
+                // Once the phone has left download mode a new start is refused, and the check
+                // then reports a failure, not the last repair's success.
+                SimulatedPhone.Mode = PhoneMode.Adb;
+                reported.Clear();
+                Assert.False(manager.StartRepairDevice(firmware, false));
+                manager.StartCheckRepairFinish();
+                Assert.True(Wait.Until(() => reported.Contains(RepairModeState.REPAIR_FAIL)));
+                Assert.DoesNotContain(RepairModeState.REPAIR_SUCCESS, reported);
             } finally {
                 manager.RepairModePropertyChanged -= handler;
                 RepairMode.GetInstance().StopCheckDownloading();
