@@ -80,7 +80,8 @@ namespace DeviceService
                         AndroidModeChangedArgs arg = new AndroidModeChangedArgs();
                         if (bFound)
                         {
-                            m_currentDeviceInfo.Manufacture = GetBrandByVid(vid);
+                            // Only the brand is known; nothing of the phone plugged in before stays.
+                            m_currentDeviceInfo = new DeviceInfoWrapper { Manufacture = GetBrandByVid(vid) };
                             arg.Mode = DeviceState.ENUM_DEVICR_STATE_DEBUGING_NOT_OPEN;
                             GetInstance().OnDeviceModeChanged(this, arg);
                         }

@@ -73,15 +73,20 @@ namespace Security.Tests.Core
         }
 
         [Fact]
-        public void UsbDebuggingOffGivesBrandByVendorIdAndDownloadModeIsNoConnect()
+        public void UsbDebuggingOffGivesOnlyTheBrandByVendorIdAndDownloadModeIsNoConnect()
         {
+            SimulatedPhone.Plug(PhoneMode.Adb, "samsung", "SM-G950F", "9", "R58M1234567");
+            phone.Settle(DeviceState.Normal);
             SimulatedPhone.Plug(PhoneMode.UsbDebugOff, "xiaomi", "Mi 9", "10", "1a2b3c4d");
             phone.Settle(DeviceState.UsbDebugOff);
             Assert.Equal("XiaoMi", phone.Info.Manufacture);
+            // Nothing of the phone before stays, and what is not known is empty, not null.
+            Assert.Equal(("", "", ""), (phone.Info.ProductModel, phone.Info.SysVersion, phone.Info.SerialNumber));
             SimulatedPhone.Mode = PhoneMode.Download;
             phone.Settle(DeviceState.DOWNLOADING);
             SimulatedPhone.Mode = PhoneMode.None;
             phone.Settle(DeviceState.NO_CONNECT);
+            Assert.Equal(("XiaoMi", ""), (phone.Info.Manufacture, phone.Info.ProductModel));
         }
 
         [Fact]
