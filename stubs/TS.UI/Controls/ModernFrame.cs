@@ -1,8 +1,9 @@
 // Stand-in for the vendor UI library's page frame (TS.UI.Controls.ModernFrame): a ContentControl that
 // handles the WPF routed commands NavigationCommands.GoToPage and BrowseBack. Their parameter is the
-// pack URI of a page; BrowseBack without one goes to the previous page. The page is loaded with
-// Application.LoadComponent, earlier pages are kept in a history, Navigating lets the owner cancel a
-// change of page, and Navigated tells it that a new page is shown.
+// pack URI of a page; BrowseBack without one goes to the previous page. Each page is loaded once with
+// Application.LoadComponent and shown again on every later visit, earlier pages are kept in a
+// history, Navigating lets the owner cancel a change of page, and Navigated tells it that a new page
+// is shown.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -15,6 +16,7 @@ namespace TS.UI.Controls
     public class ModernFrame : ContentControl
     {
         private readonly List<string> history = new List<string>();
+        private readonly Dictionary<string, object> pages = new Dictionary<string, object>();
         private string currentUri;
 
         public event EventHandler<CancelEventArgs> Navigating;
@@ -56,7 +58,11 @@ namespace TS.UI.Controls
             {
                 return;
             }
-            object page = Application.LoadComponent(new Uri(uri, UriKind.Relative));
+            if (!pages.TryGetValue(uri, out object page))
+            {
+                page = Application.LoadComponent(new Uri(uri, UriKind.Relative));
+                pages[uri] = page;
+            }
             if (back)
             {
                 int index = history.LastIndexOf(uri);
