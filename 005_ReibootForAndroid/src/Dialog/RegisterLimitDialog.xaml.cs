@@ -70,7 +70,15 @@ namespace ReibootForAndroid.Dialog
             // default value is sent.
             SendGAManager.GetInstance().SendGAReportAsyn(GACategory.Buy, this.GA_action, "");
             DiscountCodeHelper.Instance.IsHasOperation = true;
+            OpenBuyPage(this);
+        }
 
+        /// <summary>
+        /// Opens the buy page as Buy Now does; a dialog given is closed before the purchase dialog
+        /// opens.
+        /// </summary>
+        public static void OpenBuyPage(Window dialog)
+        {
             // Only these three sites can use the embedded purchase dialog; all others, and those
             // sites when it is hidden, open the online store.
             if (AppService.TSApplication.appConfig.Site.ToUpper() == "TSCN" || AppService.TSApplication.appConfig.Site.ToUpper() == "NXZ" || AppService.TSApplication.appConfig.Site.ToUpper() == "TSCN TOOLKIT")
@@ -80,7 +88,7 @@ namespace ReibootForAndroid.Dialog
                     // Any exception here is swallowed, and no store-link fallback runs.
                     try
                     {
-                        Close();
+                        dialog?.Close();
                         TSResourceResetHelper.SetProductMinPid(TSCommon.ToolkitConfigHelper.Instance().GetPID());
                         TSChinesePurchaseBaseHelper.ShowPurchaseDialog();
                     }
