@@ -1,5 +1,5 @@
-// Stand-in for the vendor's web services (account, discount and firmware APIs): runs StandInServer
-// on http://127.0.0.1:<port>/ until the process is stopped (Ctrl+C).
+// Stand-in for the vendor's web services (account, discount and firmware APIs, link pages): runs
+// StandInServer on http://127.0.0.1:<port>/ until the process is stopped (Ctrl+C).
 // Usage: dotnet run --project stubs/Server -- <port> <data folder>
 using System;
 using System.IO;

@@ -1,5 +1,5 @@
 // Stand-in for the vendor's web services: a plain HttpListener host on 127.0.0.1 that hands each
-// request to its parts (AccountApi, DiscountApi, FirmwareApi) and logs it. Tests start it in-process on a free port.
+// request to its parts (AccountApi, DiscountApi, FirmwareApi, LinkApi) and logs it. Tests start it in-process on a free port.
 using System;
 using System.IO;
 using System.Linq;
@@ -37,6 +37,7 @@ namespace Server
                 new AccountApi(_log),
                 new DiscountApi(dataDir),
                 new FirmwareApi(dataDir),
+                new LinkApi(),
             };
             _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             _listener.Start();
