@@ -4,6 +4,8 @@
 // served encrypted as <model>_<region>_<version>.zip.enc2 at GET /api/v1/firmware/file/<name>, with the
 // firmware library stand-in's scheme: AES-256-CBC, PKCS7, key = SHA-256 of "region|model|version",
 // the random IV before the cipher text. CRC is the CRC32 and Size the length of that encrypted file.
+// The encrypted files are kept in a temp folder of the data folder's own, and made again when the
+// package's time or size has changed.
 using System;
 using System.IO;
 using System.IO.Hashing;
@@ -19,12 +21,14 @@ namespace Server
         private const string FilePath = "/api/v1/firmware/file/";
 
         private readonly string _folder;
-        private readonly string _encrypted = Path.Combine(Path.GetTempPath(), "standin-firmware");
+        private readonly string _encrypted;
         private readonly object _lock = new object();
 
         public FirmwareApi(string dataDir)
         {
-            _folder = Path.Combine(dataDir, "firmware");
+            _folder = Path.GetFullPath(Path.Combine(dataDir, "firmware"));
+            string folderId = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(_folder)), 0, 8);
+            _encrypted = Path.Combine(Path.GetTempPath(), "standin-firmware", folderId);
         }
 
         public bool Handle(HttpListenerContext context)
@@ -74,9 +78,14 @@ namespace Server
             string encrypted = Path.Combine(_encrypted, name);
             lock (_lock)
             {
-                if (!File.Exists(encrypted) || File.GetLastWriteTimeUtc(encrypted) < File.GetLastWriteTimeUtc(package))
+                // The encrypted file takes the package's time; its size is the IV and the package
+                // padded to whole AES blocks.
+                FileInfo source = new FileInfo(package);
+                if (!File.Exists(encrypted) || File.GetLastWriteTimeUtc(encrypted) != source.LastWriteTimeUtc
+                    || new FileInfo(encrypted).Length != 16 + (source.Length / 16 + 1) * 16)
                 {
                     Encrypt(package, encrypted, region + "|" + model + "|" + version);
+                    File.SetLastWriteTimeUtc(encrypted, source.LastWriteTimeUtc);
                 }
             }
             Crc32 crc = new Crc32();
