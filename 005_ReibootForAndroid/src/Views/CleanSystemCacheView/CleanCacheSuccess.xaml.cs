@@ -44,7 +44,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
         }
 
         /// <summary>
-        /// ProductLink decides the share target. Only the type and the "Facebook" key are passed
+        /// ToolkitConfigHelper decides the share target. Only the type and the "Facebook" key are passed
         /// here.
         /// </summary>
         private void btn_share_Click(object sender, RoutedEventArgs e)
