@@ -61,8 +61,8 @@ namespace DeviceService
 
         /// <summary>
         /// Every 100 ms, while no phone is connected, looks for an Android phone on USB with USB
-        /// debugging off: reports DEBUGING_NOT_OPEN with the brand from its vendor id, and
-        /// NO_CONNECT when it goes.
+        /// debugging off: reports DEBUGING_NOT_OPEN with the brand from its vendor id, again while
+        /// another state was reported after it, and NO_CONNECT when it goes.
         /// </summary>
         private unsafe void DebugingModeListenThread(object param)
         {
@@ -74,7 +74,8 @@ namespace DeviceService
                     AndroidVenderId vid = 0;
                     bool bFound = m_deviceStatus == (int)DeviceState.ENUM_DEVICR_STATE_NO_CONNECT
                         && Module1.AnFindDebugOffDevice(&vid);
-                    if (bFound != bDebugOff)
+                    if (bFound != bDebugOff
+                        || (bFound && m_currentMode != DeviceState.ENUM_DEVICR_STATE_DEBUGING_NOT_OPEN))
                     {
                         bDebugOff = bFound;
                         AndroidModeChangedArgs arg = new AndroidModeChangedArgs();

@@ -77,6 +77,10 @@ namespace Security.Tests.Core
         {
             SimulatedPhone.Plug(PhoneMode.Adb, "samsung", "SM-G950F", "9", "R58M1234567");
             phone.Settle(DeviceState.Normal);
+            // Debugging turned off at the allow-debugging prompt: the gone report that follows
+            // must not outlast the debugging-off one.
+            SimulatedPhone.Mode = PhoneMode.Unauthorised;
+            phone.Settle(DeviceState.NoAuthorised);
             SimulatedPhone.Plug(PhoneMode.UsbDebugOff, "xiaomi", "Mi 9", "10", "1a2b3c4d");
             phone.Settle(DeviceState.UsbDebugOff);
             Assert.Equal("XiaoMi", phone.Info.Manufacture);
