@@ -43,9 +43,6 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
             DataContext = vmbService;
 
             ShowStatus = true;
-            // Leaving the page is blocked while cleaning. CanNavigate is set back to true when the
-            // worker ends or a close is confirmed.
-            CanNavigate = false;
             CanEnable = false;
             strBackTextID = "main_btn_clean_cache";
         }
@@ -57,6 +54,9 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
         /// <param name="e">触发事件参数</param>
         private void CleanCache_Loaded(object sender, RoutedEventArgs e)
         {
+            // Leaving the page is blocked while cleaning. CanNavigate is set back to true when the
+            // worker ends or a close is confirmed.
+            CanNavigate = false;
             SendGAManager.GetInstance().SendGAReportAsyn(GACategory.SystemClean, GAction.SystemCleanStart, "");
             m_bCancel = false;
             btn_stop.IsEnabled = true;

@@ -41,9 +41,6 @@ namespace ReibootForAndroid.Views.RepairSystemView
             // The progress text shows the view model's RepairPbValue.
             DataContext = vm;
             ShowStatus = true;
-                        // The user stays on this page until the flow ends. Every exit path sets
-                        // CanNavigate back to true just before it calls GoToPage.
-                        CanNavigate = false;
                         CanEnable = false;
 
             repairDownloadViewModel = AppService.Core.IoC.Get<RepairDownloadViewModel>();
@@ -64,6 +61,9 @@ namespace ReibootForAndroid.Views.RepairSystemView
 
         private void PageBase_Loaded(object sender, RoutedEventArgs e)
         {
+            // The user stays on this page until the flow ends. Every exit path sets
+            // CanNavigate back to true just before it calls GoToPage.
+            CanNavigate = false;
             // Unloaded removes the handler with a new delegate. That works because delegates with
             // the same target and method compare equal.
             RepairManager.GetInstance().RepairModePropertyChanged += new RepairChangeEventHandler(RepairModeListen);
