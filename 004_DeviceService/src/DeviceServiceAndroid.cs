@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -57,9 +59,6 @@ namespace DeviceService
         public DeviceServiceAndroid()
         {
             #region init
-            // Every construction overwrites the shared instance, so a direct new replaces what
-            // GetInstance returns.
-            m_instance = this;
             m_isConnected = false;
             m_isInstallApk = false;
             m_currentDeviceInfo = new DeviceInfoWrapper();
@@ -69,6 +68,9 @@ namespace DeviceService
             m_currentMode_Old = DeviceState.ENUM_DEVICE_STATE_NONE;
             m_iRepeatCount = 0;
             m_logger = m_logger = null;
+            // Every construction overwrites the shared instance, once built, so a direct new
+            // replaces what GetInstance returns.
+            m_instance = this;
             #endregion
         }
 
@@ -280,7 +282,7 @@ namespace DeviceService
         }
 
         /// <summary>
-        /// Parses the first three characters, so "7.1.2" gives 7.1 but "10" gives 5.0.
+        /// Parses the major and minor number, so "7.1.2" gives 7.1 and "10" gives 10.
         /// </summary>
         public double GetAndroidSysVersion()
         {
@@ -288,13 +290,11 @@ namespace DeviceService
             if (deviceInfo != null)
             {
                 string sysVersion = deviceInfo.SysVersion;
-                if (sysVersion != null && sysVersion.Length >= 3)
+                if (sysVersion != null && sysVersion.Length >= 1)
                 {
-                   string sysVersionNumStr = sysVersion.Substring(0, 3);
+                   string sysVersionNumStr = Regex.Match(sysVersion, @"^\d+(\.\d+)?").Value;
                     double sysVersionNum = 0;
-                    // TryParse follows the current culture, so where the decimal separator is a
-                    // comma "7.1" fails and yields 5.0.
-                    if(Double.TryParse(sysVersionNumStr,out sysVersionNum))
+                    if(Double.TryParse(sysVersionNumStr, NumberStyles.Float, CultureInfo.InvariantCulture, out sysVersionNum))
                     {
                         return sysVersionNum;
                     }
@@ -391,8 +391,22 @@ namespace DeviceService
             return "";
     }
 
+        /// <summary>
+        /// Stops the connect and debug-listen loops and releases their token sources; GetInstance
+        /// then builds a new service.
+        /// </summary>
         protected virtual void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                m_connectDeviceTaskCTS.Cancel();
+                m_debugListenTaskCTS.Cancel();
+                m_authorTaskCTS.Cancel();
+                m_connectDeviceTaskCTS.Dispose();
+                m_debugListenTaskCTS.Dispose();
+                m_authorTaskCTS.Dispose();
+                Interlocked.CompareExchange(ref m_instance, null, this);
+            }
         }
 
         public void Dispose()

@@ -107,11 +107,12 @@ namespace Security.Tests.Core
 
         [Theory]
         [InlineData("samsung", "7.1.2", 7.1, tagAndroidRomType.TAG_ANDROID_ROM_TYPE_SAMSUNG)]
-        [InlineData("Vivo", "10", 5.0, tagAndroidRomType.TAG_ANDROID_ROM_TYPE_VIVO)]
+        [InlineData("Vivo", "10", 10.0, tagAndroidRomType.TAG_ANDROID_ROM_TYPE_VIVO)]
         [InlineData("Google", "Q.0", 5.0, tagAndroidRomType.TAG_ANDROID_ROM_TYPE_XIAOMI)]
         public void SysVersionAndRomTypeComeFromTheAttachedPhone(string brand, string version, double sysVersion, tagAndroidRomType romType)
         {
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            // A comma decimal separator must not change how the version reads.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             SimulatedPhone.Plug(PhoneMode.Adb, brand, "M1", version, "S1");
             phone.Settle(DeviceState.Normal);
             Assert.Equal(sysVersion, phone.Service.GetAndroidSysVersion(), 3);
