@@ -68,14 +68,14 @@ namespace RepairService
     public RepairMode()
     {
       m_bThreadExist = false;
-      // Every constructed instance overwrites the shared instance, so the last one built is what
-      // GetInstance returns.
-      m_instance = this;
       // -4 matches REPAIRSTATE_UNKNOWN, so the first polled count always differs and is raised.
       m_RepairMode_Old = -4;
       m_iRepeatCount = 0;
       m_DownloadingTaskCTS = new System.Threading.CancellationTokenSource();
       m_RepairingTaskCTS = new System.Threading.CancellationTokenSource();
+      // Every constructed instance overwrites the shared instance once built, so the last one
+      // built is what GetInstance returns.
+      m_instance = this;
     }
 
     private RepairSystemEventHander m_RepairSystemEvent;
@@ -228,8 +228,16 @@ namespace RepairService
       }
     }
 
+    // Stops both checks and releases their token sources; GetInstance then builds a new instance.
     protected virtual void Dispose(bool disposing)
     {
+      if (disposing) {
+        m_DownloadingTaskCTS.Cancel();
+        m_RepairingTaskCTS.Cancel();
+        m_DownloadingTaskCTS.Dispose();
+        m_RepairingTaskCTS.Dispose();
+        System.Threading.Interlocked.CompareExchange(ref m_instance, null, this);
+      }
     }
 
     public void Dispose()
