@@ -59,13 +59,14 @@ namespace ReibootForAndroid
                 ComRegisterHelper.Init();
                 DiscountCodeHelper.Instance.RefreshDiscountCode();
                 Application.Current.MainWindow = new MainWindow();
-                // ShowDialog blocks until the main window closes. Any exception in startup is only
-                // logged, and the app is not stopped.
+                // ShowDialog blocks until the main window closes. An exception in startup is logged
+                // and ends the app, which would otherwise run on without a window.
                 Application.Current.MainWindow.ShowDialog();
             }
             catch (Exception eex)
             {
                 logger.Error("App Start Exception :" + eex);
+                Shutdown();
             }
         }
 
@@ -253,8 +254,6 @@ namespace ReibootForAndroid
                 // Pairs with PreventSleep(true) at startup.
                 SystemSleepManagement.ResotreSleep();
                 logger.Info("Program close.");
-
-                base.OnExit(e);
             }
             catch (Exception ex)
             {
@@ -278,7 +277,9 @@ namespace ReibootForAndroid
                 string sysLang = System.Globalization.CultureInfo.InstalledUICulture.Name;
                 // Takes the first Caption row. Any failure, including the case where no row is
                 // found, is swallowed, and then neither report is sent.
-                var name = (from x in new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem").Get().Cast<ManagementObject>() select x.GetPropertyValue("Caption")).FirstOrDefault();
+                using var searcher = new ManagementObjectSearcher("SELECT Caption FROM Win32_OperatingSystem");
+                using var results = searcher.Get();
+                var name = (from x in results.Cast<ManagementObject>() select x.GetPropertyValue("Caption")).FirstOrDefault();
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.PC, GAction.SysOS, name.ToString());
                 SendGAManager.GetInstance().SendGAReportAsyn(GACategory.PC, GAction.SysLanguage, sysLang);
             }

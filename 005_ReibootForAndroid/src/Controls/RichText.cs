@@ -29,7 +29,7 @@ namespace ReibootForAndroid.Controls
 
         private void RichText_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            if (Command != null)
+            if (Command != null && Command.CanExecute(CommandParameter))
             {
                 Command.Execute(CommandParameter);
             }

@@ -53,6 +53,9 @@ namespace ReibootForAndroid.Controls
 
         private void RichTextBlock_Loaded(object sender, RoutedEventArgs e)
         {
+            // After the first generation Inlines also hold the plain pieces and copies, so the
+            // phrases are taken from them on the first load only; the inlines stay when unloaded.
+            Loaded -= RichTextBlock_Loaded;
             RichTexts.Clear();
             foreach (var item in Inlines)
             {
@@ -76,11 +79,11 @@ namespace ReibootForAndroid.Controls
                     return;
                 }
 
-                var text = Text;
+                var text = Text ?? string.Empty;
                 // The plain pieces between phrases; adjacent phrases would leave empty pieces,
                 // which are dropped. Example: "Click here now" with phrase "here" gives "Click "
                 // and " now", placed at 0 and 10 around "here" at 6.
-                var mulPartString = Text.Split(RichTexts.Select(p => p.DecorationText).ToArray(), StringSplitOptions.RemoveEmptyEntries);
+                var mulPartString = text.Split(RichTexts.Select(p => p.DecorationText).ToArray(), StringSplitOptions.RemoveEmptyEntries);
                 Dictionary<int, RichText> indexs = new Dictionary<int, RichText>();
                 foreach (var item in RichTexts)
                 {
@@ -89,7 +92,7 @@ namespace ReibootForAndroid.Controls
                         item.Length = item.DecorationText.Length;
                         while (text.Contains(item.DecorationText))
                         {
-                            int idx = text.IndexOf(item.DecorationText);
+                            int idx = text.IndexOf(item.DecorationText, StringComparison.Ordinal);
                             // A WPF inline can belong to only one collection, so each repeat
                             // occurrence gets the object returned by TransExpV2.Trans, with its
                             // own start index.
@@ -106,10 +109,11 @@ namespace ReibootForAndroid.Controls
 
                             }
 
-                            // Overwrite the match with the same number of '^' characters so the
-                            // next IndexOf finds the following occurrence, later phrases cannot
-                            // match inside it, and all positions stay aligned with Text.
-                            text = text.Remove(idx, item.Length).Insert(idx, new string('^', item.DecorationText.Length));
+                            // Overwrite the match with the same number of '\0' characters, which no
+                            // text holds, so the next IndexOf finds the following occurrence, later
+                            // phrases and pieces cannot match inside it, and all positions stay
+                            // aligned with Text.
+                            text = text.Remove(idx, item.Length).Insert(idx, new string('\0', item.DecorationText.Length));
 
                         }
                     }
@@ -127,7 +131,7 @@ namespace ReibootForAndroid.Controls
                     // claimed once per split entry.
                     if (text.Contains(unObservedText))
                     {
-                        var idx = text.IndexOf(unObservedText);
+                        var idx = text.IndexOf(unObservedText, StringComparison.Ordinal);
                         RichText rt = new RichText();
                         rt.BeginInit();
                         rt.StartIndex = idx;
@@ -135,7 +139,7 @@ namespace ReibootForAndroid.Controls
                         rt.DecorationText = unObservedText;
                         rt.EndInit();
                         indexs.Add(rt.StartIndex, rt);
-                        text = text.Remove(idx, unObservedText.Length).Insert(idx, new string('^', unObservedText.Length));
+                        text = text.Remove(idx, unObservedText.Length).Insert(idx, new string('\0', unObservedText.Length));
                     }
                 }
 

@@ -361,18 +361,18 @@ namespace ReibootForAndroid.Database
                 System.IO.Directory.CreateDirectory(folderPath);   //创建文件夹
             }
             FileInfo fileInfo = new FileInfo(dbPath);
-            // If the source is missing, no copy is made and whatever temp file remains gets XORed
-            // again. If there is no temp file either, ReadAllBytes throws.
+            // If the source is missing, no copy is made and the temp file that an earlier run
+            // decrypted, if any, is left as it is.
             if (fileInfo.Exists)
             {
                 // Overwrite is true so each run starts from the encrypted source, not an already
                 // decrypted copy.
                 File.Copy(dbPath, tmpPath, true);     //复制文件
-            }
 
-            byte[] dbByteArray = File.ReadAllBytes(DB_TEMP_PATH);
-            byte[] desDbByteArray = Decrypt(dbByteArray, "Peldabex");
-            File.WriteAllBytes(DB_TEMP_PATH, desDbByteArray);
+                byte[] dbByteArray = File.ReadAllBytes(DB_TEMP_PATH);
+                byte[] desDbByteArray = Decrypt(dbByteArray, "Peldabex");
+                File.WriteAllBytes(DB_TEMP_PATH, desDbByteArray);
+            }
         }
 
         /// <summary>

@@ -86,7 +86,7 @@ namespace ReibootForAndroid.ViewModel
                 return false;
             }
 
-            repairPbValue = 0;//初始化进度条
+            RepairPbValue = 0;//初始化进度条
 
             bool bStart = RepairManager.GetInstance().StartRepairDevice(firmPath, false);
             // The finish check is started whether or not StartRepairDevice reported success. The

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ReibootForAndroid.Database;
@@ -38,6 +39,12 @@ namespace Security.Tests.App
                 Assert.Equal(new[] { "Unbranded BTU", "Vodafone VOD" }, picker.CarrierInfo.Select(i => i.carrier + " " + i.csc).OrderBy(c => c));
 
                 Assert.Equal(2, new DBAccessor().GetDBVersion());
+
+                // With neither the database nor its decrypted copy, the load reports -1.
+                File.Delete(Environment.CurrentDirectory + "\\db\\repair_device.db");
+                File.Delete(Path.Combine(work, "temp") + "\\peldabex\\db\\repair_device.db");
+                var infos = new List<DeviceInfoDB>();
+                Assert.Equal(-1, new DBAccessor().LoadDeviceInfo(ref infos));
             } finally {
                 Environment.CurrentDirectory = directory;
                 Environment.SetEnvironmentVariable("TEMP", temp);

@@ -114,11 +114,6 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                         bDetectNoConnect = true;
                     }
 
-                    if (vmbService.CleanPbValue >= 0.4)
-                    {
-                        break;
-                    }
-                    
                     if (DeviceManager.GetInstance().CurrentDevice.State != DeviceState.FASTBOOT && vmbService.CleanPbValue >= 0.4)
                     {
                         if (bDetectNoConnect)
@@ -134,6 +129,11 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                         
                     }
                     
+                    // Checked after the error check, which needs the same progress.
+                    if (vmbService.CleanPbValue >= 0.4)
+                    {
+                        break;
+                    }
                     Thread.Sleep(500);
                 }
 
@@ -178,10 +178,6 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                         bDetectNoConnect = true;
                     }
 
-                    if (vmbService.CleanPbValue >= 0.5)
-                    {
-                        break;
-                    }
                     if (DeviceManager.GetInstance().CurrentDevice.State != DeviceState.FASTBOOT && vmbService.CleanPbValue >= 0.5)
                     {
                         if (bDetectNoConnect)
@@ -194,6 +190,11 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                             iError = 2;
                             break;
                         }
+                    }
+                    // Checked after the error check, which needs the same progress.
+                    if (vmbService.CleanPbValue >= 0.5)
+                    {
+                        break;
                     }
                     Thread.Sleep(500);
                 }
@@ -277,7 +278,8 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                             m_timer = null;
                         }
 
-                        NavigationCommands.GoToPage.Execute("/ReibootForAndroid;component/Views/CleanSystemCacheView/CleanCacheSuccess.xaml", Frame);
+                        // A phone that left fastboot before the erase ended has not been cleaned.
+                        NavigationCommands.GoToPage.Execute(iError == 1 ? "/ReibootForAndroid;component/Views/CleanSystemCacheView/CleanCacheFail.xaml" : "/ReibootForAndroid;component/Views/CleanSystemCacheView/CleanCacheSuccess.xaml", Frame);
                     }
                     
                 });

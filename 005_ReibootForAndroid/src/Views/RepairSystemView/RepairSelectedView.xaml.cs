@@ -171,6 +171,11 @@ namespace ReibootForAndroid.Views.RepairSystemView
                 // The text block is drawn over the combo box as a placeholder. Empty text hides it
                 // and also marks that a value has been chosen.
                 this.txtManu.Text = "";
+                // The later boxes were just emptied, so their placeholders are shown again.
+                this.txtName.Text = this.lanService.GetString("repair_select_device_name");
+                this.txtModel.Text = this.lanService.GetString("repair_select_device_model");
+                this.txtContry.Text = this.lanService.GetString("repair_select_device_country");
+                this.txtCarrier.Text = this.lanService.GetString("repair_select_device_operator");
             }
         }
 

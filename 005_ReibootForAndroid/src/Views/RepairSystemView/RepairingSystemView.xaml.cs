@@ -211,7 +211,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
                             m_timer = null;
                         }
                         logger.Error("FW.Filename endsWith failed.");
-                        File.Delete(repairDownloadViewModel.FW.Filename);
+                        File.Delete(saveFilePath);
                         AppService.Core.Execute.OnUIThread(() =>
                         {
                             OkMessageDialogCustom.ShowMessage(Application.Current.FindResource("repair_fireware_no_match").ToString(),
@@ -284,9 +284,13 @@ namespace ReibootForAndroid.Views.RepairSystemView
 
                     logger.Info("Unzip finished");
 
-                    m_timer.Stop();
-                    m_timer.Close();
-                    m_timer = null;
+                    // The disconnect handler may already have closed the timer and cleared the field.
+                    if (m_timer != null)
+                    {
+                        m_timer.Stop();
+                        m_timer.Close();
+                        m_timer = null;
+                    }
 
                     if (bStopRepairFlag)
                     {
@@ -544,9 +548,9 @@ namespace ReibootForAndroid.Views.RepairSystemView
         }
         /// <summary>
         /// The archive is unpacked into a "Peldabex" folder at the root of the drive that holds the
-        /// file, so "D:\fw\a.zip" goes to "D:\Peldabex\a". strDestPath is set once that folder
-        /// exists and the file is present, even if 7-Zip is never run or fails. It stays empty only
-        /// when the folder or the file is missing. Errors are logged and not thrown.
+        /// file, so "D:\fw\a.zip" goes to "D:\Peldabex\a". strDestPath is set to that folder only
+        /// once 7-Zip has unpacked the file into it without error; otherwise it stays empty, and the
+        /// repair then fails. Errors are logged and not thrown.
         /// </summary>
         private void ExtractorFirmware(string file,out string strDestPath)
         {
@@ -557,8 +561,6 @@ namespace ReibootForAndroid.Views.RepairSystemView
                 string strDestFirmwareDir = Path.Combine(strFirmwareDir, Path.GetFileNameWithoutExtension(file));
                 if (Directory.CreateDirectory(strDestFirmwareDir).Exists && File.Exists(file))
                 {
-                    strDestPath = strDestFirmwareDir;
-
                     string path = Environment.GetFolderPath(Environment.SpecialFolder.Windows, Environment.SpecialFolderOption.None);
                     // 7-Zip is looked up on the drive of the Windows folder, so "C:\Windows" gives
                     // "C:\peldabex\7z\7z.exe".
@@ -571,7 +573,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
                         // prompt, and -o takes the output folder with no space after it. Both
                         // paths are quoted so that spaces in them work.
                         string arguments = " x \"" + file + "\" -y -o\"" + strDestFirmwareDir + "\"";
-                        System.Diagnostics.Process process = new System.Diagnostics.Process
+                        using System.Diagnostics.Process process = new System.Diagnostics.Process
                         {
                             StartInfo =
                             {
@@ -593,6 +595,10 @@ namespace ReibootForAndroid.Views.RepairSystemView
                         process.WaitForExit();
                         logger.Info(stdout);
                         logger.Error(stderr);
+                        if (process.ExitCode == 0)
+                        {
+                            strDestPath = strDestFirmwareDir;
+                        }
                     }
                 }
             }
