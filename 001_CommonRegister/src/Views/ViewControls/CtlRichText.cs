@@ -52,9 +52,9 @@ namespace CommonRegister.Views.ViewControls
 
         private void RichText_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // With no Command, a click does nothing here, and MouseDown handlers set in XAML still
-            // fire.
-            if (Command != null)
+            // With no Command, or one that cannot execute, a click does nothing here, and MouseDown
+            // handlers set in XAML still fire.
+            if (Command != null && Command.CanExecute(CommandParameter))
             {
                 Command.Execute(CommandParameter);
             }

@@ -175,7 +175,9 @@ namespace CommonRegister.Views.ViewControls
             try
             {
                 var generateText = Text;
-                string[] strRegex = Text.Split(RichTexts.Select(p => p.DecorationText).ToArray(), StringSplitOptions.RemoveEmptyEntries);
+                // With no phrase to split at, Split would split at white space, so the text stays whole.
+                string[] separators = RichTexts.Select(p => p.DecorationText).Where(d => d != "").ToArray();
+                string[] strRegex = separators.Length == 0 ? new[] { Text } : Text.Split(separators, StringSplitOptions.RemoveEmptyEntries);
                 Dictionary<int, CtlRichText> runDic = new Dictionary<int, CtlRichText>();
 
                 foreach (var item in RichTexts)
@@ -184,25 +186,28 @@ namespace CommonRegister.Views.ViewControls
                     // Empty phrases are skipped. Replace throws on an empty old value.
                     if (!string.IsNullOrEmpty(item.DecorationText) && generateText.Contains(item.DecorationText))
                     {
-                        item.StartIndex = generateText.IndexOf(item.DecorationText);
+                        item.StartIndex = generateText.IndexOf(item.DecorationText, StringComparison.Ordinal);
                         item.Length = item.DecorationText.Length;
-                        // Only the first occurrence of a phrase gets a run, but Replace masks
-                        // every occurrence.
+                        // The first occurrence of a phrase gets its run. A run stands in one place
+                        // only, so each later one shows as a plain piece. Replace masks them all,
+                        // with '\0', which no text holds.
                         runDic.Add(item.StartIndex, item);
+                        for (int at = generateText.IndexOf(item.DecorationText, item.StartIndex + item.Length, StringComparison.Ordinal); at >= 0; at = generateText.IndexOf(item.DecorationText, at + item.Length, StringComparison.Ordinal))
+                        {
+                            runDic.Add(at, NewRichText(Text, at, item.Length, false));
+                        }
 
-                        generateText = generateText.Replace(item.DecorationText, new string('^', item.DecorationText.Length));
+                        generateText = generateText.Replace(item.DecorationText, new string('\0', item.DecorationText.Length));
                     }
                 }
 
-                int index = 0;
-                int count = strRegex.Length;
                 foreach (string p in strRegex)
                 {
                     if (generateText.Contains(p))
                     {
                         CtlRichText richText = new CtlRichText();
                         richText.BeginInit();
-                        richText.StartIndex = generateText.IndexOf(p);
+                        richText.StartIndex = generateText.IndexOf(p, StringComparison.Ordinal);
                         richText.Length = p.Length;
                         richText.DecorationText = p;
                         richText.EndInit();
@@ -210,23 +215,9 @@ namespace CommonRegister.Views.ViewControls
                         // existing Inlines in place, since Clear comes later.
                         runDic.Add(richText.StartIndex, richText);
 
-                        index++;
-                        if (index != count && p == " ")
-                        {
-                            continue;
-                        }
-                        else
-                        {
-                            if (index == count)
-                            {
-                                generateText = generateText.Replace(p, new string('^', p.Length));
-                                generateText = generateText.Replace(" ", new string('^', p.Length));
-                            }
-                            else
-                            {
-                                generateText = generateText.Replace(p, new string('^', p.Length));
-                            }
-                        }
+                        // Only this occurrence is masked, so an equal piece, or one that it
+                        // contains, later in Text finds its own place.
+                        generateText = generateText.Remove(richText.StartIndex, p.Length).Insert(richText.StartIndex, new string('\0', p.Length));
                     }
                     
                 }

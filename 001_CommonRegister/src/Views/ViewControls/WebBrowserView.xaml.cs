@@ -36,10 +36,10 @@ namespace CommonRegister.Views.ViewControls
             gridNavigateError.Visibility = Visibility.Collapsed;
             img.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/CommonRegister;component/Resources/Images/navigating.png"));
 
-            // The time appended as a query string makes each open use a different URL so it is not
+            // The time appended to the query string makes each open use a different URL so it is not
             // served from cache. Example: "page.html" opened at 14:05:09 becomes
-            // "page.html?140509".
-            browser.Navigate(new Uri(url + "?" + DateTime.Now.ToString("HHmmss"), UriKind.RelativeOrAbsolute));
+            // "page.html?140509", and "page.html?a=1" becomes "page.html?a=1&140509".
+            browser.Navigate(new Uri(url + (url.Contains("?") ? "&" : "?") + DateTime.Now.ToString("HHmmss"), UriKind.RelativeOrAbsolute));
         }
 
         protected override void BrowserInvokeScript(string scriptName, object[] param)

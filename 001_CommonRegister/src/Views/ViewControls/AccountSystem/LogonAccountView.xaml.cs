@@ -109,13 +109,14 @@ namespace CommonRegister.Views.ViewControls.AccountSystem
 
             btnlogon.Content = ViewHelper.GetResource("ComRg_Text_Logining");
             btnlogon.ButtonImageVisibility = Visibility.Visible;
+            // No second log-on while this one is pending; its result enables the button again.
+            btnlogon.IsEnabled = false;
 
             // Logon runs even if the checks above flagged a field; the result arrives later
             // through OnViewShowResult.
             _vm.Logon(txtEmail.Text.Trim(), cpb_password.Password.Trim());
-            // Start does not reset the timer, so a later attempt adds to the time measured by
-            // earlier ones.
-            sw.Start();
+            // Restart times this attempt alone.
+            sw.Restart();
         }
 
         private void ClickToSignup_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
@@ -160,6 +161,7 @@ namespace CommonRegister.Views.ViewControls.AccountSystem
             // Restores the normal button label and hides the busy image whatever the outcome.
             btnlogon.Content = ViewHelper.GetResource("ComRg_Text_Log_in");
             btnlogon.ButtonImageVisibility = Visibility.Collapsed;
+            Text_Changed(null, null);
 
 
             if (iresult == EnumResultType.Success)

@@ -201,6 +201,8 @@ namespace CommonRegister.Views.ViewControls.AccountSystem
 
             btnlogon.Content = btnDisableText;
             btnlogon.ButtonImageVisibility = Visibility.Visible;
+            // No second request while this one is pending; the end of a request enables it again.
+            btnlogon.IsEnabled = false;
             _vm.DoAction(txtEmail.Text.Trim(), txtCode.Text.Trim(), cpd_psw.Password);
 
             sw.Start();
@@ -249,6 +251,7 @@ namespace CommonRegister.Views.ViewControls.AccountSystem
         {
             btnlogon.Content = btnText;
             btnlogon.ButtonImageVisibility = Visibility.Collapsed;
+            Text_Changed(null, null);
 
             var resulttype = viewData.ResultType;
             if (operatetype != EnumCommonRegisterOperateType.GetVertifyCode)
