@@ -1,25 +1,21 @@
 using System;
-using System.Runtime.CompilerServices;
-using System.Security;
 using System.Text;
 using std;
-using char16_t = System.UInt16;
-using wchar_t = System.Char;
 
 internal class StringConverter
 {
-    public unsafe static string ToCSharpString(i* src)
+    public unsafe static string ToCSharpString(wstring* src)
     {
-        char16_t* temp2 = (char16_t*)src;
+        char* text = (char*)src;
         // A capacity of 8 or more at offset 20 means the text lives in a heap buffer whose pointer
         // is the first field; otherwise it sits inline.
         if (8 <= *(uint*)((byte*)src + 20)) {
-            temp2 = (char16_t*)(*(nint*)src);
+            text = (char*)(*(nint*)src);
         }
-        return new string((wchar_t*)temp2);
+        return new string(text);
     }
 
-    public unsafe static string ToCSharpString(h* src, uint codePage)
+    public unsafe static string ToCSharpString(@string* src, uint codePage)
     {
         uint size = *(uint*)((byte*)src + 16);
         // Size at offset 16 is the byte count; zero yields an empty string without reading the
@@ -29,11 +25,11 @@ internal class StringConverter
         }
         byte[] buffer = new byte[size];
         for (uint count = 0; count < size; count++) {
-            sbyte* temp2 = (sbyte*)src;
+            sbyte* text = (sbyte*)src;
             if (16 <= *(uint*)((byte*)src + 20)) {
-                temp2 = (sbyte*)(*(nint*)src);
+                text = (sbyte*)(*(nint*)src);
             }
-            buffer[count] = (byte)temp2[count];
+            buffer[count] = (byte)text[count];
         }
         switch (codePage) {
             case 0:

@@ -1,5 +1,5 @@
 // Stand-in for the native (C++/CLI) device layer under the repair service (002) and the Android
-// device service (004): the global functions that the decompiled code calls as Module1, the native
+// device service (004): the global functions that they call as Module1, the native
 // structs and enums they pass, and the MSVC std::wstring / std::string layouts that StringConverter
 // reads. It drives no adb, fastboot, USB or repair engine: it answers from the one simulated phone
 // (SimulatedPhone).
@@ -50,10 +50,10 @@ public enum AndroidVenderId
 [StructLayout(LayoutKind.Sequential)]
 public struct __AndBaseInfo
 {
-    public std.h m_manufacturer;
-    public std.h m_productModel;
-    public std.h m_sysVersion;
-    public std.h m_serialNumber;
+    public std.@string m_manufacturer;
+    public std.@string m_productModel;
+    public std.@string m_sysVersion;
+    public std.@string m_serialNumber;
     public int m_debugEnableModeAuthentication;
 }
 
@@ -65,7 +65,7 @@ public struct AnDevice
     public long m_installStartTick;
 }
 
-// The decompiler's names for the two MSVC string types.
+// The two MSVC string types, under their C++ names.
 #pragma warning disable CS8981
 namespace std
 {
@@ -74,7 +74,7 @@ namespace std
     /// +20; the text is inline while the capacity is below 8.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public unsafe struct i
+    public unsafe struct wstring
     {
         public fixed char _Buf[8];
         public uint _Mysize;
@@ -85,7 +85,7 @@ namespace std
     /// std::string: the same layout in bytes; the text is inline while the capacity is below 16.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    public unsafe struct h
+    public unsafe struct @string
     {
         public fixed byte _Buf[16];
         public uint _Mysize;

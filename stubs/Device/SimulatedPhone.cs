@@ -109,7 +109,7 @@ public static unsafe class SimulatedPhone
 
     // Writes text into a std::string as StringConverter reads it: inline below 16 bytes, else in a
     // heap buffer (a replaced buffer is not freed, since another thread may still be reading it).
-    private static void Assign(std.h* s, string text)
+    private static void Assign(std.@string* s, string text)
     {
         byte[] bytes = Encoding.UTF8.GetBytes(text ?? "");
         byte* buffer = (byte*)s;

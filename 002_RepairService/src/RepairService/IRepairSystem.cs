@@ -1,7 +1,3 @@
-using RepairService;
-
-
-
 namespace RepairService
 {
     public delegate void RepairSystemEventHander(object sender, RepairModeChangedEventArg arg);

@@ -1,7 +1,5 @@
 using System.Runtime.CompilerServices;
-using System.Security;
 using System;
-using RepairService;
 
 namespace RepairService
 {
@@ -28,9 +26,9 @@ public IRepairSystem GetInstance(string serviceName)
 try {
 // Type.GetType throws TypeLoadException here when the name does not resolve; that case is logged
 // and yields null, so callers must check for null.
-return (RepairService.IRepairSystem)System.Activator.CreateInstance(System.Type.GetType(serviceName, true));
+return (IRepairSystem)System.Activator.CreateInstance(System.Type.GetType(serviceName, true));
 } catch (System.TypeLoadException t) {
-System.Console.WriteLine("I dont know this kind of device,exception caught - {0}", (object)t.Message);
+System.Console.WriteLine("I dont know this kind of device,exception caught - {0}", t.Message);
 }
 return null;
 }
@@ -68,8 +66,8 @@ namespace RepairService
     public RepairMode()
     {
       m_bThreadExist = false;
-      // -4 matches REPAIRSTATE_UNKNOWN, so the first polled count always differs and is raised.
-      m_RepairMode_Old = -4;
+      // Starts as REPAIRSTATE_UNKNOWN, so the first polled count always differs and is raised.
+      m_RepairMode_Old = (int)RepairDeviceState.REPAIRSTATE_UNKNOWN;
       m_iRepeatCount = 0;
       m_DownloadingTaskCTS = new System.Threading.CancellationTokenSource();
       m_RepairingTaskCTS = new System.Threading.CancellationTokenSource();
@@ -86,13 +84,12 @@ namespace RepairService
       [MethodImpl(MethodImplOptions.Synchronized)] 
       remove { m_RepairSystemEvent = (RepairSystemEventHander)System.Delegate.Remove(m_RepairSystemEvent, value); }
     }
-    [SpecialName]
-    protected virtual void raise_RepairSystemEvent(object value0, RepairModeChangedEventArg value1)
+    protected virtual void RaiseRepairSystemEvent(object sender, RepairModeChangedEventArg arg)
     {
       // Copied to a local so a concurrent remove between the null check and the call cannot leave
       // a null handler.
       RepairSystemEventHander handler = m_RepairSystemEvent;
-      if (handler != null) handler(value0, value1);
+      if (handler != null) handler(sender, arg);
     }
 
     public virtual int GetInitResult()
@@ -144,7 +141,7 @@ namespace RepairService
       if (!m_bThreadExist) {
         m_bThreadExist = true;
         System.Threading.CancellationToken token = m_DownloadingTaskCTS.Token;
-        new System.Threading.Tasks.Task((System.Action)CheckDownloadingThread, token, System.Threading.Tasks.TaskCreationOptions.LongRunning).Start(System.Threading.Tasks.TaskScheduler.Default);
+        new System.Threading.Tasks.Task(CheckDownloadingThread, token, System.Threading.Tasks.TaskCreationOptions.LongRunning).Start(System.Threading.Tasks.TaskScheduler.Default);
       }
     }
 
@@ -178,29 +175,27 @@ namespace RepairService
 
     public void OnRepairSystemEvent(object sender, RepairModeChangedEventArg arg)
     {
-      int num = arg.repairState;
+      int repairState = arg.repairState;
       // A value equal to the last one is passed on at most twice more, then suppressed until it
       // changes; e.g. 1,1,1,1 raises three events.
-      if (num == m_RepairMode_Old) {
-        int num2 = m_iRepeatCount;
-        if (num2 < 2) {
-          m_iRepeatCount = num2 + 1;
+      if (repairState == m_RepairMode_Old) {
+        if (m_iRepeatCount < 2) {
+          m_iRepeatCount++;
         } else {
           return;
         }
       } else {
-        m_RepairMode_Old = num;
+        m_RepairMode_Old = repairState;
         m_iRepeatCount = 0;
       }
-      raise_RepairSystemEvent(sender, arg);
+      RaiseRepairSystemEvent(sender, arg);
     }
 
     private void CheckDownloadingThread()
     {
       while (!m_DownloadingTaskCTS.IsCancellationRequested) {
         RepairModeChangedEventArg repairModeChangedEventArg = new RepairModeChangedEventArg();
-        int downloadingStaticCount = Module1.CheckDownloadingStaticCount();
-        repairModeChangedEventArg.repairState = downloadingStaticCount;
+        repairModeChangedEventArg.repairState = Module1.CheckDownloadingStaticCount();
         // Routed through the singleton, so repeat suppression uses the shared instance's state
         // even when this instance differs.
         GetInstance().OnRepairSystemEvent(this, repairModeChangedEventArg);
