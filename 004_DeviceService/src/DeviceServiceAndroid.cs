@@ -67,7 +67,7 @@ namespace DeviceService
             m_authorTaskCTS = new System.Threading.CancellationTokenSource();
             m_currentMode_Old = DeviceState.ENUM_DEVICE_STATE_NONE;
             m_iRepeatCount = 0;
-            m_logger = m_logger = null;
+            m_logger = null;
             // Every construction overwrites the shared instance, once built, so a direct new
             // replaces what GetInstance returns.
             m_instance = this;
@@ -101,31 +101,27 @@ namespace DeviceService
             return 1;
         }
 
-        // DeviceModeChanged event
         public virtual event DeviceModeChangedEventHander DeviceModeChangedEvent;
-        // raise_DeviceModeChanged function
-        protected virtual void raise_DeviceModeChangedEvent(object value0, DeviceModeChangedEventArg value1)
+
+        protected virtual void RaiseDeviceModeChangedEvent(object sender, DeviceModeChangedEventArg arg)
         {
-            DeviceModeChangedEventHander uniqueEvent;
             // Copying the delegate first stops a handler removed on another thread from making the
             // invocation null after the check.
-            uniqueEvent = this.DeviceModeChangedEvent;
-            if ((uniqueEvent != null))
+            DeviceModeChangedEventHander handler = this.DeviceModeChangedEvent;
+            if (handler != null)
             {
-                uniqueEvent(value0, value1);
+                handler(sender, arg);
             }
         }
 
-        // InstallApkProgressChanged event
         public virtual event InstallApkProgressChangeEventHandle InstallApkProgressChangeEvent;
-        // raise_InstallApkProgressChange function
-        protected virtual void raise_InstallApkProgressChangeEvent(object value0, InstallApkProgressChangeArgs value1)
+
+        protected virtual void RaiseInstallApkProgressChangeEvent(object sender, InstallApkProgressChangeArgs arg)
         {
-            InstallApkProgressChangeEventHandle uniqueEvent;
-            uniqueEvent = this.InstallApkProgressChangeEvent;
-            if ((uniqueEvent != null))
+            InstallApkProgressChangeEventHandle handler = this.InstallApkProgressChangeEvent;
+            if (handler != null)
             {
-                uniqueEvent(value0, value1);
+                handler(sender, arg);
             }
         }
 
@@ -134,26 +130,24 @@ namespace DeviceService
         {
             // arg must be an AndroidModeChangedArgs; any other EventArgs throws
             // InvalidCastException here.
-            AndroidModeChangedArgs value1 = (AndroidModeChangedArgs)arg;
+            AndroidModeChangedArgs modeArgs = (AndroidModeChangedArgs)arg;
 
-            int currentMode = (int)(DeviceState)Enum.ToObject(typeof(DeviceState), value1.Mode);
-            int nMode = currentMode;
+            DeviceState currentMode = (DeviceState)Enum.ToObject(typeof(DeviceState), modeArgs.Mode);
 
-            m_currentMode = (DeviceState)currentMode;
+            m_currentMode = currentMode;
             // A repeated state is passed on at most twice more, then dropped until a different
             // state arrives; for example NORMAL sent 5 times in a row raises the event 3 times.
-            if (nMode == (int)m_currentMode_Old)
+            if (currentMode == m_currentMode_Old)
             {
-                int repeatCount = m_iRepeatCount;
-                if (repeatCount >= 2)
+                if (m_iRepeatCount >= 2)
                 {
                     return;
                 }
-                m_iRepeatCount = repeatCount+1;
+                m_iRepeatCount++;
             }
             else
             {
-                m_currentMode_Old = (DeviceState)nMode;
+                m_currentMode_Old = currentMode;
                 m_iRepeatCount = 0;
             }
 
@@ -163,15 +157,13 @@ namespace DeviceService
             // The device info is refreshed before every raised event, so handlers get the current
             // details.
             GetDeviceInfo();
-            e.DeviceInfo = new DeviceInfoWrapper();
-            // The fresh wrapper made just above is replaced; handlers receive the shared
-            // m_currentDeviceInfo.
+            // Handlers receive the shared m_currentDeviceInfo.
             e.DeviceInfo = m_currentDeviceInfo;
             // A throwing handler is logged and skipped so the thread reporting the state keeps
             // running.
             try
             {
-                raise_DeviceModeChangedEvent(sender, e);
+                RaiseDeviceModeChangedEvent(sender, e);
             }
             catch (Exception exc)
             {               
@@ -183,7 +175,7 @@ namespace DeviceService
         {
             InstallApkProgressChangeArgs arg = new InstallApkProgressChangeArgs();
             arg.ProgressValue = progressValue;
-            raise_InstallApkProgressChangeEvent(this, arg);
+            RaiseInstallApkProgressChangeEvent(this, arg);
         }
 
         public void InstallApk()
@@ -302,17 +294,17 @@ namespace DeviceService
                     {
                         // 5.0 is returned when the version text cannot be read, and 0.0 only when
                         // there is no device info at all.
-                        return 5.0f;
+                        return 5.0;
                     }
                 }
                 else
                 {
-                    return 5.0f;
+                    return 5.0;
                 }
             }
             else
             {
-                return 0.0f;
+                return 0.0;
             }
         }
 
@@ -329,62 +321,62 @@ namespace DeviceService
             {
                 case AndroidVenderId.GOOGLE:{
                         return "Google";
-                }break;
+                }
                 case AndroidVenderId.SAMSUNG:
                 {
                     return "Samsung";
-                }break;
+                }
                 case AndroidVenderId.HUAWEI:
                 {
                     return "HuaWei";
-                }break;
+                }
                 case AndroidVenderId.HTC:
                 {
                     return "HTC";
-                }break;
+                }
                 case AndroidVenderId.LG:
                 {
                     return "LG";
-                }break;
+                }
 
                 case AndroidVenderId.MOTOROLA:
                 {
                     return "Motorola";
-                }break;
+                }
                 case AndroidVenderId.OPPO:
                 {
                     return "Oppo";
-                }break;
+                }
                 case AndroidVenderId.SONY:
                 {
                     return "Sony";
-                }break;
+                }
 
                 case AndroidVenderId.VIVO:
                 {
                     return "Vivo";
-                }break;
+                }
                 case AndroidVenderId.XIAOMI:
                 {
                     return "XiaoMi";
-                }break;
+                }
                 case AndroidVenderId.ONEPLUS:
                 {
                     return "OnePlus";
-                }break;
+                }
                 case AndroidVenderId.MEIZU:
                 case AndroidVenderId.MEIZU2:
                 {
                     return "MEIZU";
-                }break;
+                }
                 case AndroidVenderId.LENOVO:
                 {
                     return "Lenovo";
-                }break;
+                }
                 case AndroidVenderId.ASUS:
                 {
                     return "Asus";
-                }break;
+                }
             }
 
 
