@@ -242,7 +242,7 @@ namespace DeviceService
         }
 
         /// <summary>
-        /// Never called by the shown code, so DeviceChangedEvent is not raised here.
+        /// Nothing calls it, so DeviceChangedEvent is never raised.
         /// </summary>
         private void RaiseChangedEvent(DeviceContent info)
         {
@@ -259,10 +259,10 @@ namespace DeviceService
         /// </summary>
         public void Disconnected()
         {
-            var temp = CurrentDeviceContent;
+            var departedContent = CurrentDeviceContent;
             currentDeviceContent = null;
 
-            RaiseDisconnectedEvent(temp);
+            RaiseDisconnectedEvent(departedContent);
         }
 
         private void RaiseDisconnectedEvent(DeviceContent info)

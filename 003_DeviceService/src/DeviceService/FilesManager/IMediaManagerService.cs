@@ -23,7 +23,7 @@ namespace DeviceService.FilesManager
     }
 
     /// <summary>
-    /// Value is a double, unlike the long Size; the shown code fixes no scale for it.
+    /// Value is a double, unlike the long Size; no scale is fixed for it.
     /// </summary>
     public class LoadMediaProgressEventArgs : EventArgs
     {
