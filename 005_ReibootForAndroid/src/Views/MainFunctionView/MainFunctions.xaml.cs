@@ -194,14 +194,14 @@ namespace ReibootForAndroid.Views.MainFunctionView
             }
             // In mode 0 every button is enabled, and the click handlers then report the missing
             // device themselves.
-            this.btnEnterFastboot.IsEnabled = ((iMode < 2) ? true : false);
-            this.btnExitFastboot.IsEnabled = ((iMode == 0 || iMode == 2) ? true : false);
-            this.btnEnterRecovery.IsEnabled = ((iMode < 2) ? true : false);
-            this.btnExitRecovery.IsEnabled = ((iMode < 2) ? true : false);
+            this.btnEnterFastboot.IsEnabled = iMode < 2;
+            this.btnExitFastboot.IsEnabled = iMode == 0 || iMode == 2;
+            this.btnEnterRecovery.IsEnabled = iMode < 2;
+            this.btnExitRecovery.IsEnabled = iMode < 2;
             this.btnRepairSystem.IsEnabled = true;
-            this.btnCleanCache.IsEnabled = ((iMode < 3) ? true : false);
-            this.btnEnterDownload.IsEnabled = ((iMode < 2) ? true : false);
-            this.btnExitDownload.IsEnabled = ((iMode == 0 || iMode == 3) ? true : false);
+            this.btnCleanCache.IsEnabled = iMode < 3;
+            this.btnEnterDownload.IsEnabled = iMode < 2;
+            this.btnExitDownload.IsEnabled = iMode == 0 || iMode == 3;
             // Returning to mode 0 re-arms the connecting screen for the next device that appears.
             if (iMode == 0)
             {
