@@ -172,8 +172,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
             }
             if (iMode == 0)
             {
-                object somethingWrong = System.Windows.Application.Current.FindResource("main_connect_your_device");
-                this.textDeviceState.Text = somethingWrong.ToString();
+                this.textDeviceState.Text = System.Windows.Application.Current.FindResource("main_connect_your_device").ToString();
             }
             else if (iMode == 1)
             {
@@ -184,13 +183,11 @@ namespace ReibootForAndroid.Views.MainFunctionView
             }
             else if (iMode == 2)
             {
-                object hasConnceted = System.Windows.Application.Current.FindResource("main_device_connect_ok_fastboot");
-                this.textDeviceState.Text = hasConnceted.ToString();
+                this.textDeviceState.Text = System.Windows.Application.Current.FindResource("main_device_connect_ok_fastboot").ToString();
             }
             else if (iMode == 3)
             {
-                object fastboot = System.Windows.Application.Current.FindResource("main_device_connect_ok_download");
-                this.textDeviceState.Text = fastboot.ToString();
+                this.textDeviceState.Text = System.Windows.Application.Current.FindResource("main_device_connect_ok_download").ToString();
             }
             // In mode 0 every button is enabled, and the click handlers then report the missing
             // device themselves.
@@ -410,8 +407,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
                 this.iOperating = 1;
                 this.panel_device.Visibility = Visibility.Hidden;
                 this.panel_operate.Visibility = Visibility.Visible;
-                object startToEnterFastboot = System.Windows.Application.Current.FindResource("main_enter_fastboot1");
-                this.textOperateNow.Text = startToEnterFastboot.ToString();
+                this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_enter_fastboot1").ToString();
                 this.progress_gif.Visibility = Visibility.Visible;
                 // Mode 4 disables the buttons and makes device events ignored until
                 // UpdateViewByState runs at the end.
@@ -419,10 +415,9 @@ namespace ReibootForAndroid.Views.MainFunctionView
             });
             Task checkTask = new Task(delegate
             {
-                string cmd = " reboot bootloader";
                 string result;
                 string error;
-                this.methodService.AdbCmd(cmd, out result, out error);
+                this.methodService.AdbCmd(" reboot bootloader", out result, out error);
                 if (error.Length > 0)
                 {
                     MainFunctions.logger.Error("Enter Fastboot: " + error);
@@ -478,8 +473,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
                     AppService.Core.Execute.OnUIThread(delegate
                     {
                         SendGAManager.GetInstance().SendGAReportAsyn(GACategory.HomeFeature, GAction.EnterFastbootFinish);
-                        object alreadyEnterFastboot = System.Windows.Application.Current.FindResource("main_enter_fastboot2");
-                        this.textOperateNow.Text = alreadyEnterFastboot.ToString();
+                        this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_enter_fastboot2").ToString();
                         this.progress_gif.Visibility = Visibility.Hidden;
                         BitmapImage bitmapImage = new BitmapImage();
                         bitmapImage.BeginInit();
@@ -509,8 +503,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
                         }
                         else
                         {
-                            object enterFastbootFail = System.Windows.Application.Current.FindResource("main_enter_fastboot3");
-                            this.textOperateNow.Text = enterFastbootFail.ToString();
+                            this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_enter_fastboot3").ToString();
                             this.progress_gif.Visibility = Visibility.Hidden;
                             BitmapImage bitmapImage2 = new BitmapImage();
                             bitmapImage2.BeginInit();
@@ -612,19 +605,17 @@ namespace ReibootForAndroid.Views.MainFunctionView
                 this.iOperating = 2;
                 this.panel_device.Visibility = Visibility.Hidden;
                 this.panel_operate.Visibility = Visibility.Visible;
-                object startToExitFastboot = System.Windows.Application.Current.FindResource("main_exit_fastboot1");
-                this.textOperateNow.Text = startToExitFastboot.ToString();
+                this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_exit_fastboot1").ToString();
                 this.progress_gif.Visibility = Visibility.Visible;
                 this.UpdateControls(4);
             });
             Task checkTask = new Task(delegate
             {
-                string cmd = " reboot";
                 string result;
                 string error;
                 // The device is in fastboot here, so the command goes through FastbootCmd rather
                 // than AdbCmd.
-                this.methodService.FastbootCmd(cmd, out result, out error);
+                this.methodService.FastbootCmd(" reboot", out result, out error);
                 if (error.Length > 0)
                 {
                     MainFunctions.logger.Error("Exit Fastboot: " + error);
@@ -681,8 +672,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
                             useCount3++;
                             RegistryHelper.SetRegistryData(Registry.CurrentUser, strRegPath + "DeviceLimit", "AlreadyUse", useCount3.ToString());
                         }
-                        object alreadyExitFastboot = System.Windows.Application.Current.FindResource("main_exit_fastboot2");
-                        this.textOperateNow.Text = alreadyExitFastboot.ToString();
+                        this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_exit_fastboot2").ToString();
                         this.progress_gif.Visibility = Visibility.Hidden;
                         BitmapImage bitmapImage = new BitmapImage();
                         bitmapImage.BeginInit();
@@ -702,8 +692,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
                 {
                     AppService.Core.Execute.OnUIThread(delegate
                     {
-                        object exitFastbootFail = System.Windows.Application.Current.FindResource("main_exit_fastboot3");
-                        this.textOperateNow.Text = exitFastbootFail.ToString();
+                        this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_exit_fastboot3").ToString();
                         this.progress_gif.Visibility = Visibility.Hidden;
                         BitmapImage bitmapImage2 = new BitmapImage();
                         bitmapImage2.BeginInit();
@@ -769,17 +758,15 @@ namespace ReibootForAndroid.Views.MainFunctionView
                 this.iOperating = 3;
                 this.panel_device.Visibility = Visibility.Hidden;
                 this.panel_operate.Visibility = Visibility.Visible;
-                object startToEnterRecovery = System.Windows.Application.Current.FindResource("main_enter_recovery1");
-                this.textOperateNow.Text = startToEnterRecovery.ToString();
+                this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_enter_recovery1").ToString();
                 this.progress_gif.Visibility = Visibility.Visible;
                 this.UpdateControls(4);
             });
             Task checkTask = new Task(delegate
             {
-                string cmd = " reboot recovery";
                 string result;
                 string error;
-                this.methodService.AdbCmd(cmd, out result, out error);
+                this.methodService.AdbCmd(" reboot recovery", out result, out error);
                 if (error.Length > 0)
                 {
                     MainFunctions.logger.Error("Enter Recovery: " + error);
@@ -819,8 +806,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
                     AppService.Core.Execute.OnUIThread(delegate
                     {
                         SendGAManager.GetInstance().SendGAReportAsyn(GACategory.HomeFeature, GAction.EnterRecoveryFinish);
-                        object alreadyEnterRecovery = System.Windows.Application.Current.FindResource("main_enter_recovery2");
-                        this.textOperateNow.Text = alreadyEnterRecovery.ToString();
+                        this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_enter_recovery2").ToString();
                         this.progress_gif.Visibility = Visibility.Hidden;
                         BitmapImage bitmapImage = new BitmapImage();
                         bitmapImage.BeginInit();
@@ -846,8 +832,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
                         }
                         else
                         {
-                            object enterRecoveryFail = System.Windows.Application.Current.FindResource("main_enter_recovery3");
-                            this.textOperateNow.Text = enterRecoveryFail.ToString();
+                            this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_enter_recovery3").ToString();
                             this.progress_gif.Visibility = Visibility.Hidden;
                             BitmapImage bitmapImage2 = new BitmapImage();
                             bitmapImage2.BeginInit();
@@ -971,8 +956,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
                 this.iOperating = 4;
                 this.panel_device.Visibility = Visibility.Hidden;
                 this.panel_operate.Visibility = Visibility.Visible;
-                object startToExitDownload = System.Windows.Application.Current.FindResource("main_exit_download1");
-                this.textOperateNow.Text = startToExitDownload.ToString();
+                this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_exit_download1").ToString();
                 this.progress_gif.Visibility = Visibility.Visible;
                 this.UpdateControls(4);
             });
@@ -1021,8 +1005,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
                         // Here iOperating is cleared inside the UI callback, so TryClose keeps
                         // asking until this callback runs.
                         this.iOperating = 0;
-                        object afterExitDownload = System.Windows.Application.Current.FindResource("main_exit_download2");
-                        this.textOperateNow.Text = afterExitDownload.ToString();
+                        this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_exit_download2").ToString();
                         this.progress_gif.Visibility = Visibility.Hidden;
                         BitmapImage bitmapImage = new BitmapImage();
                         bitmapImage.BeginInit();
@@ -1151,10 +1134,9 @@ namespace ReibootForAndroid.Views.MainFunctionView
                 int iFail = 0;
                 Task checkTask = new Task(delegate
                 {
-                    string cmd = " reboot bootloader";
                     string result;
                     string error;
-                    this.methodService.AdbCmd(cmd, out result, out error);
+                    this.methodService.AdbCmd(" reboot bootloader", out result, out error);
                     error = error.ToUpper();
                     if (error.Contains("DEVICE NOT FOUND"))
                     {
@@ -1277,8 +1259,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
             if (this.vmDownload.AutoFunction == 1)
             {
                 this.vmDownload.AutoFunction = 0;
-                RoutedEventArgs myRoutedEventArgs = new RoutedEventArgs();
-                this.btnExitDownload_Click(this, myRoutedEventArgs);
+                this.btnExitDownload_Click(this, new RoutedEventArgs());
             }
         }
 
