@@ -161,7 +161,7 @@ namespace ReibootForAndroid.Views.MainFunctionView
             this.textOnlyOneDevice.Visibility = ((iMode == 0 || iMode == 4) ? Visibility.Collapsed : Visibility.Visible);
             // Mode 1 shows the BBCode block in place of textDeviceState, which is hidden in modes
             // 1 and 4.
-            this.textDeviceState_xxx.Visibility = ((iMode == 1) ? Visibility.Visible : Visibility.Collapsed);
+            this.textDeviceConnected.Visibility = ((iMode == 1) ? Visibility.Visible : Visibility.Collapsed);
             if (iMode == 4 || iMode == 1)
             {
                 this.textDeviceState.Visibility = Visibility.Hidden;
@@ -505,11 +505,11 @@ namespace ReibootForAndroid.Views.MainFunctionView
                         {
                             this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_enter_fastboot3").ToString();
                             this.progress_gif.Visibility = Visibility.Hidden;
-                            BitmapImage bitmapImage2 = new BitmapImage();
-                            bitmapImage2.BeginInit();
-                            bitmapImage2.UriSource = new Uri("/ReibootForAndroid;component/Themes/Image/icon/icon_fail.png", UriKind.RelativeOrAbsolute);
-                            bitmapImage2.EndInit();
-                            this.imgOperateNow.Source = bitmapImage2;
+                            BitmapImage bitmapImage = new BitmapImage();
+                            bitmapImage.BeginInit();
+                            bitmapImage.UriSource = new Uri("/ReibootForAndroid;component/Themes/Image/icon/icon_fail.png", UriKind.RelativeOrAbsolute);
+                            bitmapImage.EndInit();
+                            this.imgOperateNow.Source = bitmapImage;
                             this.imgOperateNow.Visibility = Visibility.Visible;
                             OkMessageDialogCustom.ShowMessage(System.Windows.Application.Current.FindResource("main_msg_enter_fastboot_fail").ToString(), "", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                         }
@@ -694,11 +694,11 @@ namespace ReibootForAndroid.Views.MainFunctionView
                     {
                         this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_exit_fastboot3").ToString();
                         this.progress_gif.Visibility = Visibility.Hidden;
-                        BitmapImage bitmapImage2 = new BitmapImage();
-                        bitmapImage2.BeginInit();
-                        bitmapImage2.UriSource = new Uri("/ReibootForAndroid;component/Themes/Image/icon/icon_fail.png", UriKind.RelativeOrAbsolute);
-                        bitmapImage2.EndInit();
-                        this.imgOperateNow.Source = bitmapImage2;
+                        BitmapImage bitmapImage = new BitmapImage();
+                        bitmapImage.BeginInit();
+                        bitmapImage.UriSource = new Uri("/ReibootForAndroid;component/Themes/Image/icon/icon_fail.png", UriKind.RelativeOrAbsolute);
+                        bitmapImage.EndInit();
+                        this.imgOperateNow.Source = bitmapImage;
                         this.imgOperateNow.Visibility = Visibility.Visible;
                         if (iFail == 2)
                         {
@@ -834,11 +834,11 @@ namespace ReibootForAndroid.Views.MainFunctionView
                         {
                             this.textOperateNow.Text = System.Windows.Application.Current.FindResource("main_enter_recovery3").ToString();
                             this.progress_gif.Visibility = Visibility.Hidden;
-                            BitmapImage bitmapImage2 = new BitmapImage();
-                            bitmapImage2.BeginInit();
-                            bitmapImage2.UriSource = new Uri("/ReibootForAndroid;component/Themes/Image/icon/icon_fail.png", UriKind.RelativeOrAbsolute);
-                            bitmapImage2.EndInit();
-                            this.imgOperateNow.Source = bitmapImage2;
+                            BitmapImage bitmapImage = new BitmapImage();
+                            bitmapImage.BeginInit();
+                            bitmapImage.UriSource = new Uri("/ReibootForAndroid;component/Themes/Image/icon/icon_fail.png", UriKind.RelativeOrAbsolute);
+                            bitmapImage.EndInit();
+                            this.imgOperateNow.Source = bitmapImage;
                             this.imgOperateNow.Visibility = Visibility.Visible;
                             OkMessageDialogCustom.ShowMessage(System.Windows.Application.Current.FindResource("main_enter_recovery3").ToString(), "", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                         }
