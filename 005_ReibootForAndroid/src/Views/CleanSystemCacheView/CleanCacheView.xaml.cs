@@ -31,16 +31,16 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
 
         #region public var
         private IPublicMethod methodService;
-        private CleanCacheViewModel vmbService;
+        private CleanCacheViewModel vmClean;
         #endregion
 
         public CleanCacheView()
         {
             InitializeComponent();
             methodService = IoC.Get<IPublicMethod>();
-            vmbService = IoC.Get<CleanCacheViewModel>();
+            vmClean = IoC.Get<CleanCacheViewModel>();
             // The progress bar and the stop button show the view model's values.
-            DataContext = vmbService;
+            DataContext = vmClean;
 
             ShowStatus = true;
             CanEnable = false;
@@ -63,19 +63,19 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
             // The timer is the only source of progress. It adds 0.01 every 500 ms, so 0.4 is
             // reached after about 20 s, 0.5 after about 25 s and 1.0 after about 50 s.
             m_timer = new System.Timers.Timer(500);
-            vmbService.CleanPbValue = 0.0;
+            vmClean.CleanPbValue = 0.0;
             // The worker only polls CleanPbValue, so none of its steps move until the timer below
             // starts raising it.
             CleanThread();
             // Elapsed runs on a thread-pool thread, not the UI thread.
-            m_timer.Elapsed += new ElapsedEventHandler((x, y) =>
+            m_timer.Elapsed += (x, y) =>
             {
-                if (vmbService.CleanPbValue < 1.0)
+                if (vmClean.CleanPbValue < 1.0)
                 {
                     //前进比较平稳
-                    vmbService.CleanPbValue += 0.01;
+                    vmClean.CleanPbValue += 0.01;
                 }
-            });
+            };
             m_timer.AutoReset = true;
             m_timer.Enabled = true;
             m_timer.Start();
@@ -89,8 +89,8 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
         private void CleanThread()
         {
             int iError = 0;
-            bool bDetectNoConnect = false;
-            Task TempTask = new Task(() =>
+            bool bFastbootSeen = false;
+            Task cleanTask = new Task(() =>
             {
                 //wait reboot   
                 while (true)
@@ -99,7 +99,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                     {
                         // The phone is not left sitting in fastboot after a cancel. In RebootOnly
                         // mode fastboot was never entered for an erase, so nothing is sent.
-                        if (!vmbService.RebootOnly && DeviceManager.GetInstance().CurrentDevice.State == DeviceState.FASTBOOT)
+                        if (!vmClean.RebootOnly && DeviceManager.GetInstance().CurrentDevice.State == DeviceState.FASTBOOT)
                         {
                             string res = "", err = "";
                             methodService.FastbootCmd(" reboot", out res, out err);
@@ -111,12 +111,12 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                     // Records that fastboot was seen at least once during the run.
                     if (DeviceManager.GetInstance().CurrentDevice.State == DeviceState.FASTBOOT)
                     {
-                        bDetectNoConnect = true;
+                        bFastbootSeen = true;
                     }
 
-                    if (DeviceManager.GetInstance().CurrentDevice.State != DeviceState.FASTBOOT && vmbService.CleanPbValue >= 0.4)
+                    if (DeviceManager.GetInstance().CurrentDevice.State != DeviceState.FASTBOOT && vmClean.CleanPbValue >= 0.4)
                     {
-                        if (bDetectNoConnect)
+                        if (bFastbootSeen)
                         {
                             iError = 1;
                             logger.Info("device may reboot itself or disconnected");
@@ -130,7 +130,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                     }
                     
                     // Checked after the error check, which needs the same progress.
-                    if (vmbService.CleanPbValue >= 0.4)
+                    if (vmClean.CleanPbValue >= 0.4)
                     {
                         break;
                     }
@@ -141,7 +141,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                 // checked again here.
                 if (m_bCancel)
                 {
-                    if (!vmbService.RebootOnly && DeviceManager.GetInstance().CurrentDevice.State == DeviceState.FASTBOOT)
+                    if (!vmClean.RebootOnly && DeviceManager.GetInstance().CurrentDevice.State == DeviceState.FASTBOOT)
                     {
                         string res = "", err = "";
                         methodService.FastbootCmd(" reboot", out res, out err);
@@ -152,7 +152,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
 
                 // The erase is sent only if the device is still in fastboot. Its outcome is only
                 // logged and does not change which page follows.
-                if (!vmbService.RebootOnly && DeviceManager.GetInstance().CurrentDevice.State == DeviceState.FASTBOOT)
+                if (!vmClean.RebootOnly && DeviceManager.GetInstance().CurrentDevice.State == DeviceState.FASTBOOT)
                 {
                     string res = "", err = "";
                     methodService.FastbootCmd(" erase cache", out res, out err);
@@ -164,7 +164,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                 {
                     if (m_bCancel)
                     {
-                        if (!vmbService.RebootOnly && DeviceManager.GetInstance().CurrentDevice.State == DeviceState.FASTBOOT)
+                        if (!vmClean.RebootOnly && DeviceManager.GetInstance().CurrentDevice.State == DeviceState.FASTBOOT)
                         {
                             string res = "", err = "";
                             methodService.FastbootCmd(" reboot", out res, out err);
@@ -175,12 +175,12 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
 
                     if (DeviceManager.GetInstance().CurrentDevice.State == DeviceState.FASTBOOT)
                     {
-                        bDetectNoConnect = true;
+                        bFastbootSeen = true;
                     }
 
-                    if (DeviceManager.GetInstance().CurrentDevice.State != DeviceState.FASTBOOT && vmbService.CleanPbValue >= 0.5)
+                    if (DeviceManager.GetInstance().CurrentDevice.State != DeviceState.FASTBOOT && vmClean.CleanPbValue >= 0.5)
                     {
-                        if (bDetectNoConnect)
+                        if (bFastbootSeen)
                         {
                             iError = 1;
                             logger.Info("device may reboot itself or disconnected");
@@ -192,7 +192,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                         }
                     }
                     // Checked after the error check, which needs the same progress.
-                    if (vmbService.CleanPbValue >= 0.5)
+                    if (vmClean.CleanPbValue >= 0.5)
                     {
                         break;
                     }
@@ -201,7 +201,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
 
                 // RebootOnly devices are rebooted through adb, the others through fastboot. If the
                 // device is in neither state, no command is sent and the run still continues.
-                if (vmbService.RebootOnly)
+                if (vmClean.RebootOnly)
                 {
                     if (DeviceManager.GetInstance().CurrentDevice.State == DeviceState.ADB)
                     {
@@ -228,14 +228,14 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                     {
                         return;
                     }
-                    if (DeviceManager.GetInstance().CurrentDevice.State != DeviceState.FASTBOOT && vmbService.CleanPbValue >= 0.99)
+                    if (DeviceManager.GetInstance().CurrentDevice.State != DeviceState.FASTBOOT && vmClean.CleanPbValue >= 0.99)
                     {
                         // Once the device has left fastboot near the end, Stop is disabled so a
                         // cancel can't follow the reboot.
-                        vmbService.StopEnable = false;
+                        vmClean.StopEnable = false;
                     }
 
-                    if (vmbService.CleanPbValue >= 1.0)
+                    if (vmClean.CleanPbValue >= 1.0)
                     {
                         break;
                     }
@@ -248,7 +248,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
 
             // The continuation runs for both cancelled and finished runs. Navigation and Frame
             // must be used on the UI thread.
-            TempTask.ContinueWith((p) =>
+            cleanTask.ContinueWith((p) =>
             {
                 AppService.Core.Execute.OnUIThread(() =>
                 {
@@ -284,7 +284,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
                     
                 });
             });
-            TempTask.Start();
+            cleanTask.Start();
         }
 
         /// <summary>
@@ -301,7 +301,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
 
             if (YesNoMessageDialogCustom.ShowMessage((string)System.Windows.Application.Current.FindResource("cc_msg_cancel_clean"), "", TS.UI.Controls.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) == TS.UI.Controls.MessageBoxResult.Yes)
             {
-                vmbService.StopEnable = false;
+                vmClean.StopEnable = false;
                 logger.Info("yes to cancel");
                 // The worker sees the flag within one 500 ms sleep and finishes through its cancel
                 // path.
@@ -339,7 +339,7 @@ namespace ReibootForAndroid.Views.CleanSystemCacheView
             }
             if (YesNoMessageDialogCustom.ShowMessage(System.Windows.Application.Current.FindResource("repair_download_downloading_close").ToString(), "", TS.UI.Controls.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) == TS.UI.Controls.MessageBoxResult.Yes)
             {
-                vmbService.StopEnable = false;
+                vmClean.StopEnable = false;
                 logger.Info("yes to close");
                 m_bCancel = true;
                 if (m_timer != null)
