@@ -1,11 +1,8 @@
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using AppService.Component;
 using AppService.Core;
-using ReibootForAndroid.Manager;
 using TSCommon;
-using ReibootForAndroid.Properties;
 using ReibootForAndroid.Controls;
 
 

@@ -1,7 +1,5 @@
 using ReibootForAndroid.Manager;
-using System;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace ReibootForAndroid.Views.ExitRecoveryModeView
 {

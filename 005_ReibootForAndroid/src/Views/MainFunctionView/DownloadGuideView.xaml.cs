@@ -3,7 +3,6 @@ using ReibootForAndroid.ViewModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Threading;
 using TS.UI.Presentations;
 
 namespace ReibootForAndroid.Views.MainFunctionView
