@@ -63,9 +63,9 @@ namespace ReibootForAndroid
                 // and ends the app, which would otherwise run on without a window.
                 Application.Current.MainWindow.ShowDialog();
             }
-            catch (Exception eex)
+            catch (Exception ex)
             {
-                logger.Error("App Start Exception :" + eex);
+                logger.Error("App Start Exception :" + ex);
                 Shutdown();
             }
         }
@@ -104,14 +104,14 @@ namespace ReibootForAndroid
             {
                 // With the system folder at C:\Windows, the first three characters give "C:\", so
                 // the target folder is C:\peldabex\adb on the system drive.
-                string text = windowsFolder.Substring(0, 3) + "peldabex\\adb";
+                string targetFolder = windowsFolder.Substring(0, 3) + "peldabex\\adb";
                 try
                 {
-                    if (!Directory.Exists(text))
+                    if (!Directory.Exists(targetFolder))
                     {
-                        Directory.CreateDirectory(text);
+                        Directory.CreateDirectory(targetFolder);
                     }
-                    if (Directory.Exists(text))
+                    if (Directory.Exists(targetFolder))
                     {
                         try
                         {
@@ -137,15 +137,15 @@ namespace ReibootForAndroid
                         // The source folder is taken from the current working directory, not the
                         // executable's folder.
                         string sourceFolder = Environment.CurrentDirectory + "\\adb";
-                        List<string> list = new List<string>();
-                        list.Add("adb.exe");
-                        list.Add("fastboot.exe");
-                        list.Add("AdbWinApi.dll");
-                        list.Add("AdbWinUsbApi.dll");
-                        foreach (string fileName in list)
+                        List<string> fileNames = new List<string>();
+                        fileNames.Add("adb.exe");
+                        fileNames.Add("fastboot.exe");
+                        fileNames.Add("AdbWinApi.dll");
+                        fileNames.Add("AdbWinUsbApi.dll");
+                        foreach (string fileName in fileNames)
                         {
                             string sourceFileName = Path.Combine(sourceFolder, fileName);
-                            string destFileName = Path.Combine(text, fileName);
+                            string destFileName = Path.Combine(targetFolder, fileName);
                             // Missing source files are skipped without notice, so the method still
                             // returns 1 when nothing was copied.
                             if (File.Exists(sourceFileName))
@@ -173,23 +173,23 @@ namespace ReibootForAndroid
             if (windowsFolder.Length >= 3)
             {
                 // Same drive-root rule as the adb copy: C:\Windows gives C:\peldabex\7z.
-                string text = windowsFolder.Substring(0, 3) + "peldabex\\7z";
+                string targetFolder = windowsFolder.Substring(0, 3) + "peldabex\\7z";
                 try
                 {
-                    if (!Directory.Exists(text))
+                    if (!Directory.Exists(targetFolder))
                     {
-                        Directory.CreateDirectory(text);
+                        Directory.CreateDirectory(targetFolder);
                     }
-                    if (Directory.Exists(text))
+                    if (Directory.Exists(targetFolder))
                     {
                         string sourceFolder = Environment.CurrentDirectory + "\\7z";
-                        List<string> list = new List<string>();
-                        list.Add("7z.exe");
-                        list.Add("7z.dll");
-                        foreach (string fileName in list)
+                        List<string> fileNames = new List<string>();
+                        fileNames.Add("7z.exe");
+                        fileNames.Add("7z.dll");
+                        foreach (string fileName in fileNames)
                         {
                             string sourceFileName = Path.Combine(sourceFolder, fileName);
-                            string destFileName = Path.Combine(text, fileName);
+                            string destFileName = Path.Combine(targetFolder, fileName);
                             if (File.Exists(sourceFileName))
                             {
                                 File.Copy(sourceFileName, destFileName, true);
