@@ -16,17 +16,17 @@ namespace ReibootForAndroid.Helper
             {
                 // Stays 0 when there is no separator or the only one is at index 0, so result
                 // stays null.
-                int num = 0;
+                int lastSeparator = 0;
                 for (int i = 0; i < path.Length; i++)
                 {
                     if (path[i] == '\\' || path[i] == '/')
                     {
-                        num = i;
+                        lastSeparator = i;
                     }
                 }
                 // The last separator at index 2 means a drive root, so "C:\x" keeps "C:\" and a
                 // bare "C:\" has no parent and gives null.
-                if (2 == num)
+                if (2 == lastSeparator)
                 {
                     if (path.Length > 3)
                     {
@@ -37,9 +37,9 @@ namespace ReibootForAndroid.Helper
                         result = null;
                     }
                 }
-                else if (num > 0)
+                else if (lastSeparator > 0)
                 {
-                    result = path.Substring(0, num);
+                    result = path.Substring(0, lastSeparator);
                 }
             }
             return result;
@@ -54,11 +54,11 @@ namespace ReibootForAndroid.Helper
             }
             catch (Exception)
             {
-                int num = path.LastIndexOf(".");
+                int dotIndex = path.LastIndexOf(".");
                 // A dot at index 0, as in ".git", gives no extension.
-                if (num > 0)
+                if (dotIndex > 0)
                 {
-                    result = path.Substring(num);
+                    result = path.Substring(dotIndex);
                 }
             }
             return result;
@@ -75,11 +75,11 @@ namespace ReibootForAndroid.Helper
             {
                 // The whole path is kept, and separators and ':' are replaced too, so "C:\a|b.txt"
                 // becomes "C__a_b.txt".
-                string value = new string(Path.GetInvalidFileNameChars()) + new string(Path.GetInvalidPathChars());
-                for (int i = 0; i < value.Length; i++)
+                string invalidChars = new string(Path.GetInvalidFileNameChars()) + new string(Path.GetInvalidPathChars());
+                for (int i = 0; i < invalidChars.Length; i++)
                 {
-                    char value2 = value[i];
-                    path = path.Replace(value2.ToString(), "_");
+                    char invalidChar = invalidChars[i];
+                    path = path.Replace(invalidChar.ToString(), "_");
                 }
                 result = path;
             }
