@@ -16,46 +16,45 @@ namespace ReibootForAndroid.Converter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            bool flag = true;
+            bool boolValue = true;
             if (value is bool)
             {
-                flag = (bool)value;
+                boolValue = (bool)value;
             }
             else if (value is bool?)
             {
                 bool? nullable = (bool?)value;
                 if (nullable.HasValue)
                 {
-                    flag = nullable.Value;
+                    boolValue = nullable.Value;
                 }
             }
 
             Visibility retVal = Visibility.Visible;
-            switch ((parameter as string))
+            switch (parameter as string)
             {
                 case "Inverse":
-                    if (flag)
+                    if (boolValue)
                     {
                         retVal = Visibility.Collapsed;
-                        break;
                     }
                     break;
 
                 case "Hidden":
-                    if (!flag)
+                    if (!boolValue)
                     {
                         retVal = Visibility.Hidden;
                     }
                     break;
                 case "InverseAndHidden":
                 case "HiddenAndInverse":
-                    if (flag)
+                    if (boolValue)
                     {
                         retVal = Visibility.Hidden;
                     }
                     break;
                 default:
-                    if (!flag)
+                    if (!boolValue)
                     {
                         retVal = Visibility.Collapsed;
                     }
@@ -78,8 +77,8 @@ namespace ReibootForAndroid.Converter
             }
 
             bool retVal = true;
-            string text = parameter as string;
-            if ((((text == "Inverse") || (text == "InverseAndHidden")) || (text == "HiddenAndInverse")))
+            string mode = parameter as string;
+            if (mode == "Inverse" || mode == "InverseAndHidden" || mode == "HiddenAndInverse")
             {
                 if (vis == Visibility.Visible)
                 {
@@ -107,11 +106,11 @@ namespace ReibootForAndroid.Converter
             var val = value != null ? value.ToString() : null;
             var parm = parameter != null ? parameter.ToString() : null;
 
-            var isBlankMatch = string.IsNullOrEmpty(val); // Value is blank
+            var isBlankValue = string.IsNullOrEmpty(val); // Value is blank
             var isBlankParm = string.IsNullOrEmpty(parm); // Parameter is blank
 
             // A blank value is visible only when no parameter is given.
-            if (isBlankMatch)
+            if (isBlankValue)
             {
                 if (isBlankParm) return Visibility.Visible; // Both are blank
 
