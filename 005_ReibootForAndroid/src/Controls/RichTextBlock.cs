@@ -83,8 +83,8 @@ namespace ReibootForAndroid.Controls
                 // The plain pieces between phrases; adjacent phrases would leave empty pieces,
                 // which are dropped. Example: "Click here now" with phrase "here" gives "Click "
                 // and " now", placed at 0 and 10 around "here" at 6.
-                var mulPartString = text.Split(RichTexts.Select(p => p.DecorationText).ToArray(), StringSplitOptions.RemoveEmptyEntries);
-                Dictionary<int, RichText> indexs = new Dictionary<int, RichText>();
+                var plainPieces = text.Split(RichTexts.Select(p => p.DecorationText).ToArray(), StringSplitOptions.RemoveEmptyEntries);
+                Dictionary<int, RichText> runsByIndex = new Dictionary<int, RichText>();
                 foreach (var item in RichTexts)
                 {
                     if (!string.IsNullOrEmpty(item.DecorationText))
@@ -96,16 +96,16 @@ namespace ReibootForAndroid.Controls
                             // A WPF inline can belong to only one collection, so each repeat
                             // occurrence gets the object returned by TransExpV2.Trans, with its
                             // own start index.
-                            if (indexs.ContainsValue(item))
+                            if (runsByIndex.ContainsValue(item))
                             {
-                                RichText tmp = TransExpV2<RichText, RichText>.Trans(item);
-                                tmp.StartIndex = idx;
-                                indexs.Add(idx, tmp);
+                                RichText copy = TransExpV2<RichText, RichText>.Trans(item);
+                                copy.StartIndex = idx;
+                                runsByIndex.Add(idx, copy);
                             }
                             else
                             {
                                 item.StartIndex = idx;
-                                indexs.Add(idx, item);
+                                runsByIndex.Add(idx, item);
 
                             }
 
@@ -121,34 +121,34 @@ namespace ReibootForAndroid.Controls
                 }
 
                 // When no phrase occurs in Text, the existing inlines are left unchanged.
-                if (indexs.Count == 0)
+                if (runsByIndex.Count == 0)
                 {
                     return;
                 }
-                foreach (var unObservedText in mulPartString)
+                foreach (var plainPiece in plainPieces)
                 {
                     // Only the first unmasked occurrence is claimed, so a repeated plain piece is
                     // claimed once per split entry.
-                    if (text.Contains(unObservedText))
+                    if (text.Contains(plainPiece))
                     {
-                        var idx = text.IndexOf(unObservedText, StringComparison.Ordinal);
+                        var idx = text.IndexOf(plainPiece, StringComparison.Ordinal);
                         RichText rt = new RichText();
                         rt.BeginInit();
                         rt.StartIndex = idx;
-                        rt.Length = unObservedText.Length;
-                        rt.DecorationText = unObservedText;
+                        rt.Length = plainPiece.Length;
+                        rt.DecorationText = plainPiece;
                         rt.EndInit();
-                        indexs.Add(rt.StartIndex, rt);
-                        text = text.Remove(idx, unObservedText.Length).Insert(idx, new string('\0', unObservedText.Length));
+                        runsByIndex.Add(rt.StartIndex, rt);
+                        text = text.Remove(idx, plainPiece.Length).Insert(idx, new string('\0', plainPiece.Length));
                     }
                 }
 
                 // Runs must be added in text order.
-                indexs = indexs.OrderBy(o => o.Key).ToDictionary(o => o.Key, p => p.Value);
+                runsByIndex = runsByIndex.OrderBy(o => o.Key).ToDictionary(o => o.Key, p => p.Value);
 
                 this.Inlines.Clear();
 
-                foreach (var item in indexs)
+                foreach (var item in runsByIndex)
                 {
                     item.Value.DataContext = this.DataContext;
                     this.Inlines.Add(item.Value);
