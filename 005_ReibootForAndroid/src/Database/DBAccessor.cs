@@ -73,7 +73,7 @@ namespace ReibootForAndroid.Database
                 infos = DeviceInfoList;
                 retCode = 0;
             }
-            catch (Exception err)
+            catch (Exception)
             {
                 retCode = -2;
                 Console.WriteLine("读取数据库manufacturer函数失败");
@@ -131,7 +131,7 @@ namespace ReibootForAndroid.Database
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
                 Console.WriteLine("读取数据库DeviceName函数失败");
             }
@@ -187,7 +187,7 @@ namespace ReibootForAndroid.Database
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
                 Console.WriteLine("读取数据库DeviceName函数失败");
             }
@@ -248,7 +248,7 @@ namespace ReibootForAndroid.Database
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
 
                 Console.WriteLine("读取数据库DeviceName函数失败");
@@ -416,7 +416,7 @@ namespace ReibootForAndroid.Database
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
                 Console.WriteLine("读取数据库Version函数失败");
             }
