@@ -44,8 +44,7 @@ namespace ReibootForAndroid.Controls
                     this.buyButton = base.CreateCloseDialogButton(Application.Current.FindResource("btn_buy").ToString(), true, false, MessageBoxResult.Cancel);
                 }
 
-                Thickness thickness = new Thickness(0, 0, 0, 0);
-                this.buyButton.Margin = thickness;
+                this.buyButton.Margin = new Thickness(0, 0, 0, 0);
 
                 this.buyButton.Padding = new Thickness(0, 0, 0, 0);
 
@@ -69,8 +68,7 @@ namespace ReibootForAndroid.Controls
                 this.registerLaterButton.Height = 30;
                 this.registerLaterButton.Width = 113;
                 this.registerLaterButton.BorderThickness = new Thickness(2);
-                Thickness thickness = new Thickness(50, 0, 19, 0);
-                this.registerLaterButton.Margin = thickness;
+                this.registerLaterButton.Margin = new Thickness(50, 0, 19, 0);
                 this.registerLaterButton.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
                 return this.registerLaterButton;
             }
@@ -88,8 +86,7 @@ namespace ReibootForAndroid.Controls
                 // is reapplied on every get, like the other buttons.
                 this.registerButton.Height = 30;
                 this.registerButton.Width = 113;
-                Thickness thickness = new Thickness(0, 0, 0, 0);
-                this.registerButton.Margin = thickness;
+                this.registerButton.Margin = new Thickness(0, 0, 0, 0);
                 registerButton.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
                 return this.registerButton;
             }
