@@ -47,7 +47,7 @@ namespace ReibootForAndroid.Dialog
         /// </summary>
         private void LoadingTime_Loaded(object sender, RoutedEventArgs e)
         {
-            Task.Factory.StartNew(new Action(() =>
+            Task.Factory.StartNew(() =>
             {
                 for (int i = 1; i <= 100; i = i + 1)
                 {
@@ -56,11 +56,11 @@ namespace ReibootForAndroid.Dialog
                     LoadingTime.Dispatcher.Invoke(new Func<double>(() => LoadingTime.Value = i));
                     Thread.Sleep(20);
                 }
-            })).ContinueWith(p =>
+            }).ContinueWith(p =>
             {
                 // The continuation runs however the task ends, on a pool thread, so Close is sent
                 // to the UI thread.
-                AppService.Core.Execute.OnUIThread(new Action(() => this.Close()));
+                AppService.Core.Execute.OnUIThread(() => this.Close());
             });
         }
     }

@@ -62,7 +62,7 @@ namespace ReibootForAndroid.Views
         public virtual void BrowseBack(string target = "")
         {
             // Runs the back navigation on the UI thread, so it may be called from worker threads.
-            TS.UI.Presentations.DispatcherHelper.CheckBeginInvokeOnUI(new Action(() =>
+            TS.UI.Presentations.DispatcherHelper.CheckBeginInvokeOnUI(() =>
             {
                 if (string.IsNullOrEmpty(target))
                 {
@@ -72,7 +72,7 @@ namespace ReibootForAndroid.Views
                 {
                     System.Windows.Input.NavigationCommands.BrowseBack.Execute(target, Frame);
                 }
-            }));
+            });
         }
     }
 }
