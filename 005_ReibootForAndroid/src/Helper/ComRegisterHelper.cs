@@ -73,9 +73,9 @@ namespace ReibootForAndroid.Helper
                 }
             };
 
-            CommonUrlAction.GACollectAction = (cate, act, lb) =>
+            CommonUrlAction.GACollectAction = (category, action, label) =>
             {
-                SendGAManager.GetInstance().SendGAReportAsyn(cate, act, lb);
+                SendGAManager.GetInstance().SendGAReportAsyn(category, action, label);
             };
         }
 
