@@ -2,7 +2,6 @@ using AppService;
 using AppService.Component;
 using AppService.Core;
 using log4net;
-using log4net.Config;
 using System.Diagnostics;
 using System;
 using System.Collections.Generic;
@@ -15,9 +14,7 @@ using TS.UI.Win32;
 using ReibootForAndroid.Manager;
 using ReibootForAndroid.Controls;
 using TSCommon;
-using TS.Common.Helper;
 using ReibootForAndroid.Helper;
-using System.Threading;
 
 namespace ReibootForAndroid
 {

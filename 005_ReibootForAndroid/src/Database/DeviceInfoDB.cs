@@ -1,10 +1,3 @@
-using AppService.Component;
-using AppService.Core;
-using ReibootForAndroid.Helper;
-using ReibootForAndroid.Manager;
-using System.Management;
-using TSCommon;
-
 namespace ReibootForAndroid.Database
 {
     /// <summary>

@@ -5,7 +5,6 @@ using ReibootForAndroid.Manager;
 using System.Windows;
 using System.Windows.Controls;
 using TS.UI.Controls;
-using TSCommon;
 
 namespace ReibootForAndroid.Dialog
 {

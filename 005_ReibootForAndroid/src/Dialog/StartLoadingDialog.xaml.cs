@@ -1,12 +1,8 @@
-using AppService.Component;
-using AppService.Core;
 using ReibootForAndroid.Helper;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media.Animation;
 using TS.UI.Controls;
 
 namespace ReibootForAndroid.Dialog

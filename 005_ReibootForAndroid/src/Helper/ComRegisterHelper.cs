@@ -5,7 +5,6 @@ using System;
 using System.Timers;
 using System.Windows;
 using TS.Base;
-using TS.Common.Helper;
 using TSCommon;
 
 namespace ReibootForAndroid.Helper

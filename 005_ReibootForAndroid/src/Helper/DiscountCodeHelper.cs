@@ -1,7 +1,5 @@
 using CommonRegister.Helpers;
 using ReibootForAndroid.Models;
-using System;
-using System.Windows;
 using TS.Downloader;
 using Newtonsoft.Json;
 using TS.MvvmLight;
