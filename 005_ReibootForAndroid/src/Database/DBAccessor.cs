@@ -1,4 +1,3 @@
-using log4net;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,7 +72,7 @@ namespace ReibootForAndroid.Database
                 infos = DeviceInfoList;
                 retCode = 0;
             }
-            catch (Exception err)
+            catch (Exception)
             {
                 retCode = -2;
                 Console.WriteLine("读取数据库manufacturer函数失败");
@@ -131,7 +130,7 @@ namespace ReibootForAndroid.Database
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
                 Console.WriteLine("读取数据库DeviceName函数失败");
             }
@@ -187,7 +186,7 @@ namespace ReibootForAndroid.Database
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
                 Console.WriteLine("读取数据库DeviceName函数失败");
             }
@@ -248,7 +247,7 @@ namespace ReibootForAndroid.Database
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
 
                 Console.WriteLine("读取数据库DeviceName函数失败");
@@ -416,7 +415,7 @@ namespace ReibootForAndroid.Database
                     }
                 }
             }
-            catch (Exception err)
+            catch (Exception)
             {
                 Console.WriteLine("读取数据库Version函数失败");
             }

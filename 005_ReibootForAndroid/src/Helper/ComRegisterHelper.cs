@@ -5,7 +5,6 @@ using System;
 using System.Timers;
 using System.Windows;
 using TS.Base;
-using TS.Common.Helper;
 using TSCommon;
 
 namespace ReibootForAndroid.Helper
@@ -73,9 +72,9 @@ namespace ReibootForAndroid.Helper
                 }
             };
 
-            CommonUrlAction.GACollectAction = (cate, act, lb) =>
+            CommonUrlAction.GACollectAction = (category, action, label) =>
             {
-                SendGAManager.GetInstance().SendGAReportAsyn(cate, act, lb);
+                SendGAManager.GetInstance().SendGAReportAsyn(category, action, label);
             };
         }
 
