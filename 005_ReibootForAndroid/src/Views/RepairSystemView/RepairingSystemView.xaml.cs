@@ -66,7 +66,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
             CanNavigate = false;
             // Unloaded removes the handler with a new delegate. That works because delegates with
             // the same target and method compare equal.
-            RepairManager.GetInstance().RepairModePropertyChanged += new RepairChangeEventHandler(RepairModeListen);
+            RepairManager.GetInstance().RepairModePropertyChanged += RepairModeListen;
             bStopRepairFlag = false;
             bRealRepair = false;
             bDisconnectMsg = false;
@@ -319,14 +319,14 @@ namespace ReibootForAndroid.Views.RepairSystemView
                         {
                             // Only values from 1 to 100 move the bar. Zero and negative values
                             // leave it unchanged and are logged.
-                            int res = vm.GetRepairingProgress();
-                            if (0 < res && res <= 100)
+                            int progress = vm.GetRepairingProgress();
+                            if (0 < progress && progress <= 100)
                             {
-                                vm.RepairPbValue = res;
+                                vm.RepairPbValue = progress;
                             }
                             else
                             {
-                                logger.Error("GetRepairingProgress Exception: " + res);
+                                logger.Error("GetRepairingProgress Exception: " + progress);
                             }
                         };
                         m_timer_repair.AutoReset = true;
@@ -337,7 +337,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
                             logger.Info("Checking repair progress...");
                             bool bCheckOK = false;
 
-                            Task task1 = new Task(() =>
+                            Task progressCheckTask = new Task(() =>
                             {
                                 // This watchdog waits up to 180000 ms (3 minutes), polling every
                                 // 100 ms, for the first sign that flashing is under way.
@@ -346,15 +346,15 @@ namespace ReibootForAndroid.Views.RepairSystemView
                                 int startTime = Environment.TickCount;
                                 while (true)
                                 {
-                                    int res = vm.GetRepairingProgress();
-                                    if (res > 0)
+                                    int progress = vm.GetRepairingProgress();
+                                    if (progress > 0)
                                     {
                                         bCheckOK = true;
                                         break;
                                     }
                                     // These two codes count as started, so the watchdog does not
                                     // send the user to the failure page.
-                                    if (res == -10 || res == -20)
+                                    if (progress == -10 || progress == -20)
                                     {
                                         // -10是打包文件中没有BootVersion.txt，-20是异常，特殊情况下认为就刷结束，刷机日志中会有刷机失败的信息
                                         bCheckOK = true;
@@ -368,7 +368,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
                                 }
                             });
 
-                            task1.ContinueWith(q =>
+                            progressCheckTask.ContinueWith(q =>
                             {
                                 // After a timeout the progress poller is stopped on the UI thread
                                 // before leaving, so it no longer writes to the view model.
@@ -393,7 +393,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
                                     logger.Info("Check pass.");
                                 }
                             });
-                            task1.Start();
+                            progressCheckTask.Start();
 
                         }
                     }
@@ -448,10 +448,10 @@ namespace ReibootForAndroid.Views.RepairSystemView
                     {
                         while (true)
                         {
-                            int res = vm.GetRepairingProgress();
-                            if (0 < res && res <= 100)
+                            int progress = vm.GetRepairingProgress();
+                            if (0 < progress && progress <= 100)
                             {
-                                logger.Info("Repair again: " + res);
+                                logger.Info("Repair again: " + progress);
                                 bRetry = true;
                                 break;
                             }
@@ -498,12 +498,12 @@ namespace ReibootForAndroid.Views.RepairSystemView
                 }
                 else
                 {
-                    int iPhoneState = vm.GetRepairingProgress();
+                    int progress = vm.GetRepairingProgress();
                     // A drop that happens after flashing has really started, with the bar at 90 or
                     // more, is only logged. The page stays where it is.
-                    if (bRealRepair && iPhoneState < 0 && vm.RepairPbValue >= 90)	// 线程还不会停
+                    if (bRealRepair && progress < 0 && vm.RepairPbValue >= 90)	// 线程还不会停
                     {
-                        Console.WriteLine("======device disconnect at: " + iPhoneState + ", " + vm.RepairPbValue);
+                        Console.WriteLine("======device disconnect at: " + progress + ", " + vm.RepairPbValue);
                     }
                     else
                     {
@@ -621,7 +621,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
 
         private void PageBase_Unloaded(object sender, RoutedEventArgs e)
         {
-            RepairManager.GetInstance().RepairModePropertyChanged -= new RepairChangeEventHandler(RepairModeListen);
+            RepairManager.GetInstance().RepairModePropertyChanged -= RepairModeListen;
         }
     }
 }
