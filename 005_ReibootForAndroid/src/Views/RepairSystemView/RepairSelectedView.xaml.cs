@@ -103,9 +103,9 @@ namespace ReibootForAndroid.Views.RepairSystemView
             // margin of (415, 303): 30 to the right of the image and 3 lower.
             Point point =  imageIMEI.TranslatePoint(new Point(0, 0), gridLayout);
             double marginTop = point.Y + 3;
-            double marginLift = point.X + 30;
+            double marginLeft = point.X + 30;
 
-            this.btnGetImei.Margin = new Thickness(marginLift, marginTop, 0, 0);
+            this.btnGetImei.Margin = new Thickness(marginLeft, marginTop, 0, 0);
         }
 
 
@@ -151,8 +151,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
         {
             if (e.RemovedItems.Count > 0 || e.AddedItems.Count != 0)
             {
-                object value = this.boxManu.SelectedValue;
-                this.deviceInfoDb = (DeviceInfoDB)value;
+                this.deviceInfoDb = (DeviceInfoDB)this.boxManu.SelectedValue;
 
                 ViewModelLocator.GetInstance().RepairSelectedViewModel.SetManuInfo(this.deviceInfoDb);
                 List<DeviceInfoDB> deviceInfoDbs = ViewModelLocator.GetInstance().RepairSelectedViewModel.ManuInfo;
@@ -183,13 +182,11 @@ namespace ReibootForAndroid.Views.RepairSystemView
         /// <summary>
         /// 编码
         /// </summary>
-        private void TxtCode_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        private void boxIMEI_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            var str = e.Text;
             // The pattern has no anchors, so any text with at least one digit passes. Marking the
             // event handled drops the typed text.
-            var result = System.Text.RegularExpressions.Regex.IsMatch(str, @"[0-9]+");
-            e.Handled = !result;
+            e.Handled = !System.Text.RegularExpressions.Regex.IsMatch(e.Text, @"[0-9]+");
         }
 
 
@@ -205,8 +202,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
                     return;
                 }
 
-                object value = this.boxName.SelectedValue;
-                this.deviceInfoDb = (DeviceInfoDB)value;
+                this.deviceInfoDb = (DeviceInfoDB)this.boxName.SelectedValue;
                 //需要在ViewModel中获取设备名
                 ViewModelLocator.GetInstance().RepairSelectedViewModel.SetModelInfo(this.deviceInfoDb);
                 List<DeviceInfoDB> deviceInfoDbs = ViewModelLocator.GetInstance().RepairSelectedViewModel.ModelInfo;
@@ -249,8 +245,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
                     return;
                 }
 
-                object value = this.boxModel.SelectedValue;
-                this.deviceInfoDb = (DeviceInfoDB)value;
+                this.deviceInfoDb = (DeviceInfoDB)this.boxModel.SelectedValue;
                 ViewModelLocator.GetInstance().RepairSelectedViewModel.SetCountryInfo(this.deviceInfoDb);
                 List<DeviceInfoDB> deviceInfoDbs = ViewModelLocator.GetInstance().RepairSelectedViewModel.ContryInfo;
 
@@ -288,8 +283,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
                     return;
                 }
 
-                object value = this.boxContry.SelectedValue;
-                this.deviceInfoDb = (DeviceInfoDB)value;
+                this.deviceInfoDb = (DeviceInfoDB)this.boxContry.SelectedValue;
                 ViewModelLocator.GetInstance().RepairSelectedViewModel.SetCarrierInfo(this.deviceInfoDb);
                 List<DeviceInfoDB> deviceInfoDbs = ViewModelLocator.GetInstance().RepairSelectedViewModel.CarrierInfo;
                 this.boxCarrier.ItemsSource = "";
@@ -319,8 +313,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
                     return;
                 }
 
-                object value = this.boxCarrier.SelectedValue;
-                this.deviceInfoDb = (DeviceInfoDB)value;
+                this.deviceInfoDb = (DeviceInfoDB)this.boxCarrier.SelectedValue;
                 this.txtCarrier.Text = "";
 
                 // Only a carrier choice stores the picked row on the shared view model. Earlier
