@@ -95,11 +95,11 @@ namespace ReibootForAndroid.Views.RepairSystemView
         }
         private void DownloadModeListen(object sender, RepairModeEventArg e)
         {
-            int value = (int)e.StateInfo.State;
+            RepairService.RepairDeviceState state = e.StateInfo.State;
             // Events are acted on only while the current device reports NO_CONNECT.
             if (DeviceService.DeviceState.NO_CONNECT == DeviceManager.GetInstance().CurrentDevice.State)
             {
-                if (RepairService.RepairDeviceState.IN_DOWNLOAD_MODE == (RepairService.RepairDeviceState)value)
+                if (RepairService.RepairDeviceState.IN_DOWNLOAD_MODE == state)
                 {
                     // Cleared so the multi-device warning can be shown again if a second device
                     // appears later.
@@ -172,7 +172,7 @@ namespace ReibootForAndroid.Views.RepairSystemView
                     });
                     task.Start();
                 }
-                else if (RepairService.RepairDeviceState.IN_DOWNLOAD_MODE < (RepairService.RepairDeviceState)value)
+                else if (RepairService.RepairDeviceState.IN_DOWNLOAD_MODE < state)
                 {
                     Execute.OnUIThread(() =>
                     {
