@@ -263,11 +263,11 @@ namespace ReibootForAndroid.ViewModel
         /// </summary>
         private void OnSpeed(string value)
         {
-            double _value;
+            double speed;
 
-            if (double.TryParse(value, out _value))
+            if (double.TryParse(value, out speed))
             {
-                DownloadSpeed = ReibootForAndroid.Helper.Common.GetStringFromSize(_value * 1024) + "/s";
+                DownloadSpeed = ReibootForAndroid.Helper.Common.GetStringFromSize(speed * 1024) + "/s";
             }
             else
             {
