@@ -1,10 +1,5 @@
 using System.ComponentModel.Composition;
-using TS.UI.Presentations;
 using ReibootForAndroid.Views;
-using System.Windows;
-using ReibootForAndroid.Manager;
-using log4net;
-using ReibootForAndroid.Database;
 
 namespace ReibootForAndroid.ViewModel
 {

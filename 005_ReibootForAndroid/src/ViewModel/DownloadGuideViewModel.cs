@@ -1,8 +1,6 @@
 using System.ComponentModel.Composition;
-using System.Windows;
 using System.Windows.Input;
 using ReibootForAndroid.Views;
-using ReibootForAndroid.Manager;
 using TS.UI.Presentations;
 using log4net;
 

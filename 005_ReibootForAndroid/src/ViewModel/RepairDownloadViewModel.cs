@@ -1,8 +1,6 @@
 using System.ComponentModel.Composition;
-using System.Windows;
 using ReibootForAndroid.Views;
 using ReibootForAndroid.Database;
-using ReibootForAndroid.Manager;
 using DownloadDemo.Helper;
 using TS.UI.Presentations;
 using log4net;

@@ -1,10 +1,6 @@
 using System.ComponentModel.Composition;
-using System.Windows;
 using ReibootForAndroid.Views;
-using log4net;
 using ReibootForAndroid.Manager;
-using Microsoft.Win32;
-using ReibootForAndroid.Database;
 
 namespace ReibootForAndroid.ViewModel
 {
