@@ -1,12 +1,9 @@
 using AppService.Component;
 using AppService.Core;
 using ReibootForAndroid.Controls;
-using ReibootForAndroid.Helper;
 using ReibootForAndroid.Helper.Network;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
-using TS.UI.Controls;
 
 namespace ReibootForAndroid.Views.RepairSystemView
 {

@@ -1,12 +1,10 @@
 using AppService.Component;
-using ReibootForAndroid.Controls;
 using ReibootForAndroid.Database;
 using ReibootForAndroid.Dialog;
 using ReibootForAndroid.Manager;
 using ReibootForAndroid.ViewModel;
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace ReibootForAndroid.Views.RepairSystemView

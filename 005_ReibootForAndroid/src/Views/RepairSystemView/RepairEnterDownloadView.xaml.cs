@@ -5,9 +5,7 @@ using ReibootForAndroid.Manager;
 using ReibootForAndroid.ViewModel;
 using System;
 using System.Threading.Tasks;
-using System.Windows.Controls;
 using System.Windows.Input;
-using TS.UI.Controls;
 using TS.UI.Presentations;
 using TSCommon;
 

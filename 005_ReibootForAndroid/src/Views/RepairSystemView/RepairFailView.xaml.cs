@@ -1,11 +1,9 @@
 using AppService.Component;
 using DeviceService;
-using ReibootForAndroid.Controls;
 using ReibootForAndroid.Dialog;
 using ReibootForAndroid.Manager;
 using RepairService;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using TS.UI.Presentations;
 using TSCommon;

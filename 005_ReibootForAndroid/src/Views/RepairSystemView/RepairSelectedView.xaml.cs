@@ -7,7 +7,6 @@ using ReibootForAndroid.Manager;
 using ReibootForAndroid.ViewModel;
 using System;
 using System.Collections.Generic;
-using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using TS.UI.Presentations;

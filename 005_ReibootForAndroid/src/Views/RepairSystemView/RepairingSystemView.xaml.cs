@@ -1,9 +1,7 @@
-using AppService.Core;
 using DeviceService;
 using DownloadDemo.Helper;
 using ReibootForAndroid.Controls;
 using ReibootForAndroid.Manager;
-using ReibootForAndroid.Models;
 using ReibootForAndroid.ViewModel;
 using System;
 using System.ComponentModel;
@@ -13,7 +11,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Threading;
 using Timer = System.Timers.Timer;
 using MessageBoxButton = TS.UI.Controls.MessageBoxButton;
 
