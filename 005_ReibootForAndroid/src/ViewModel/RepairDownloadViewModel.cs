@@ -1,8 +1,6 @@
 using System.ComponentModel.Composition;
-using System.Windows;
 using ReibootForAndroid.Views;
 using ReibootForAndroid.Database;
-using ReibootForAndroid.Manager;
 using DownloadDemo.Helper;
 using TS.UI.Presentations;
 using log4net;
@@ -263,11 +261,11 @@ namespace ReibootForAndroid.ViewModel
         /// </summary>
         private void OnSpeed(string value)
         {
-            double _value;
+            double speed;
 
-            if (double.TryParse(value, out _value))
+            if (double.TryParse(value, out speed))
             {
-                DownloadSpeed = ReibootForAndroid.Helper.Common.GetStringFromSize(_value * 1024) + "/s";
+                DownloadSpeed = ReibootForAndroid.Helper.Common.GetStringFromSize(speed * 1024) + "/s";
             }
             else
             {
