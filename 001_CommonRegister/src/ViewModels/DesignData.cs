@@ -1,6 +1,4 @@
-using CommonRegister.HelpersInternal;
 using CommonRegister.Models;
-using CommonRegister.Models.HttpJsons;
 
 namespace CommonRegister.ViewModels
 {

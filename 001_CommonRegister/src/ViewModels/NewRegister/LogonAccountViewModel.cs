@@ -3,10 +3,8 @@ using CommonRegister.Helpers;
 using CommonRegister.HelpersInternal;
 using CommonRegister.Models;
 using CommonRegister.Models.HttpJsons.AccountSystem;
-using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Net.Http;
 
 namespace CommonRegister.ViewModels.NewRegister
 {

@@ -1,7 +1,5 @@
-using CommonRegister.Models.HttpJsons;
 using System;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace CommonRegister.Views.ViewControls
 {

@@ -4,7 +4,6 @@ using CommonRegister.Models.HttpJsons;
 using CommonRegister.ViewModels.NewRegister;
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using CommonRegister.Models;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using CommonRegister.HelpersInternal;
 using CommonRegister.ViewModels.NewRegister;
@@ -8,7 +7,6 @@ using CommonRegister.Enums;
 using CommonRegister.Models;
 using CommonRegister.Helpers;
 using System.Diagnostics;
-using CommonRegister.Controls;
 
 namespace CommonRegister.Views.ViewControls.AccountSystem
 {

@@ -1,7 +1,6 @@
 using CommonRegister.Helpers;
 using CommonRegister.ViewModels.NewRegister;
 using System.Windows;
-using System.Windows.Forms.Integration;
 using CommonRegister.Controls;
 
 namespace CommonRegister.Views.ViewControls.AccountSystem

@@ -1,20 +1,15 @@
-using CommonRegister.Interfaces;
 using CommonRegister.Models.HttpJsons;
 using CommonRegister.ViewModels.NewRegister;
 using CommonRegister.Helpers;
 using System;
 using System.Diagnostics;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using CommonRegister.Enums;
-using CommonRegister.Controls;
 using CommonRegister.Models;
 using CommonRegister.HelpersInternal;
-using CommonRegister.ViewModels;
 
 namespace CommonRegister.Views.ViewControls.AccountSystem
 {
