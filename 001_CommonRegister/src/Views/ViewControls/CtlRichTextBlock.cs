@@ -76,16 +76,16 @@ namespace CommonRegister.Views.ViewControls
         /// Uses the first case-insensitive match of each phrase. The match is then masked with '^'
         /// of equal length, so a later phrase cannot match there and indexes stay valid.
         /// </summary>
-        private void GenerateText2()
+        private void GenerateTextWithPlainRuns()
         {
             try
             {
-                var generateText = Text;
+                var maskedText = Text;
                 Dictionary<int, CtlRichText> runDic = new Dictionary<int, CtlRichText>();
                 foreach (var item in RichTexts)
                 {
                     var decorationStr = item.DecorationText;
-                    var index = generateText.IndexOf(decorationStr, StringComparison.CurrentCultureIgnoreCase);
+                    var index = maskedText.IndexOf(decorationStr, StringComparison.CurrentCultureIgnoreCase);
                     if (index >= 0)
                     {
                         var startIndex = index;
@@ -96,8 +96,8 @@ namespace CommonRegister.Views.ViewControls
                         // because they are cleared only after this loop.
                         runDic.Add(startIndex, item);
 
-                        generateText = generateText.Remove(startIndex, count);
-                        generateText = generateText.Insert(startIndex, new string('^', item.DecorationText.Length));
+                        maskedText = maskedText.Remove(startIndex, count);
+                        maskedText = maskedText.Insert(startIndex, new string('^', item.DecorationText.Length));
                     }
                 }
                 if (runDic.Count > 0)
@@ -114,26 +114,26 @@ namespace CommonRegister.Views.ViewControls
                         {
                             if (key != 0)
                             {
-                                AddRunText(generateText, 0, key);
+                                AddRunText(maskedText, 0, key);
                             }
                         }
                         else if (i > 0)
                         {
                             var startIndex = runDic.ElementAt(i - 1).Key + runDic.ElementAt(i - 1).Value.Length;
                             var count = key - startIndex;
-                            AddRunText(generateText, startIndex, count);
+                            AddRunText(maskedText, startIndex, count);
                         }
 
-                        var dic = runDic.ElementAt(i);
-                        dic.Value.DataContext = this.DataContext;
-                        Inlines.Add(dic.Value);
+                        var entry = runDic.ElementAt(i);
+                        entry.Value.DataContext = this.DataContext;
+                        Inlines.Add(entry.Value);
                         if (i == runDic.Count - 1)
                         {
-                            var currentLength = key + dic.Value.Length;
-                            if (currentLength < generateText.Length)
+                            var currentLength = key + entry.Value.Length;
+                            if (currentLength < maskedText.Length)
                             {
-                                var lastCount = generateText.Length - currentLength;
-                                AddRunText(generateText, currentLength, lastCount);
+                                var lastCount = maskedText.Length - currentLength;
+                                AddRunText(maskedText, currentLength, lastCount);
                             }
                         }
                     }
@@ -174,40 +174,40 @@ namespace CommonRegister.Views.ViewControls
         {
             try
             {
-                var generateText = Text;
+                var maskedText = Text;
                 // With no phrase to split at, Split would split at white space, so the text stays whole.
                 string[] separators = RichTexts.Select(p => p.DecorationText).Where(d => d != "").ToArray();
-                string[] strRegex = separators.Length == 0 ? new[] { Text } : Text.Split(separators, StringSplitOptions.RemoveEmptyEntries);
+                string[] pieces = separators.Length == 0 ? new[] { Text } : Text.Split(separators, StringSplitOptions.RemoveEmptyEntries);
                 Dictionary<int, CtlRichText> runDic = new Dictionary<int, CtlRichText>();
 
                 foreach (var item in RichTexts)
                 {
                     item.DataContext = this.DataContext;
                     // Empty phrases are skipped. Replace throws on an empty old value.
-                    if (!string.IsNullOrEmpty(item.DecorationText) && generateText.Contains(item.DecorationText))
+                    if (!string.IsNullOrEmpty(item.DecorationText) && maskedText.Contains(item.DecorationText))
                     {
-                        item.StartIndex = generateText.IndexOf(item.DecorationText, StringComparison.Ordinal);
+                        item.StartIndex = maskedText.IndexOf(item.DecorationText, StringComparison.Ordinal);
                         item.Length = item.DecorationText.Length;
                         // The first occurrence of a phrase gets its run. A run stands in one place
                         // only, so each later one shows as a plain piece. Replace masks them all,
                         // with '\0', which no text holds.
                         runDic.Add(item.StartIndex, item);
-                        for (int at = generateText.IndexOf(item.DecorationText, item.StartIndex + item.Length, StringComparison.Ordinal); at >= 0; at = generateText.IndexOf(item.DecorationText, at + item.Length, StringComparison.Ordinal))
+                        for (int at = maskedText.IndexOf(item.DecorationText, item.StartIndex + item.Length, StringComparison.Ordinal); at >= 0; at = maskedText.IndexOf(item.DecorationText, at + item.Length, StringComparison.Ordinal))
                         {
                             runDic.Add(at, NewRichText(Text, at, item.Length, false));
                         }
 
-                        generateText = generateText.Replace(item.DecorationText, new string('\0', item.DecorationText.Length));
+                        maskedText = maskedText.Replace(item.DecorationText, new string('\0', item.DecorationText.Length));
                     }
                 }
 
-                foreach (string p in strRegex)
+                foreach (string p in pieces)
                 {
-                    if (generateText.Contains(p))
+                    if (maskedText.Contains(p))
                     {
                         CtlRichText richText = new CtlRichText();
                         richText.BeginInit();
-                        richText.StartIndex = generateText.IndexOf(p, StringComparison.Ordinal);
+                        richText.StartIndex = maskedText.IndexOf(p, StringComparison.Ordinal);
                         richText.Length = p.Length;
                         richText.DecorationText = p;
                         richText.EndInit();
@@ -217,7 +217,7 @@ namespace CommonRegister.Views.ViewControls
 
                         // Only this occurrence is masked, so an equal piece, or one that it
                         // contains, later in Text finds its own place.
-                        generateText = generateText.Remove(richText.StartIndex, p.Length).Insert(richText.StartIndex, new string('\0', p.Length));
+                        maskedText = maskedText.Remove(richText.StartIndex, p.Length).Insert(richText.StartIndex, new string('\0', p.Length));
                     }
                     
                 }
