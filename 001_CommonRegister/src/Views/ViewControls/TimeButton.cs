@@ -17,7 +17,7 @@ namespace CommonRegister.Views.ViewControls
         /// does not replace it. ResetContent clears it so the next content becomes the caption.
         /// </summary>
         private string _contentstr = string.Empty;
-        private long waitcode = 0;
+        private long remainingSeconds = 0;
 
         private Timer _timer = new Timer();
         public TimeButton()
@@ -30,8 +30,8 @@ namespace CommonRegister.Views.ViewControls
 
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
-            waitcode--;
-            SetWaitTime(waitcode);
+            remainingSeconds--;
+            SetWaitTime(remainingSeconds);
         }
 
         protected override void OnContentChanged(object oldContent, object newContent)
@@ -79,30 +79,30 @@ namespace CommonRegister.Views.ViewControls
                     _timer.Start();
                 }
 
-                waitcode = seconds;
-                Content = ConvertTimeString(waitcode);
+                remainingSeconds = seconds;
+                Content = ConvertTimeString(remainingSeconds);
             },DispatcherPriority.Normal);
         }
 
-        private string ConvertTimeString(long waitcode)
+        private string ConvertTimeString(long seconds)
         {
-            return $"{waitcode}s";
+            return $"{seconds}s";
         }
 
         /// <summary>
         /// For example, 3725 gives "(1:2:5）". Minutes and seconds are not zero-padded.
         /// </summary>
-        private string ConvertTimeString2(long waitcode)
+        private string ConvertTimeStringWithHours(long seconds)
         {
             StringBuilder builder = new StringBuilder();
 
-            var hour = waitcode / 3600;
+            var hour = seconds / 3600;
             if (hour > 0)
             {
                 builder.Append(string.Format("{0}:",hour));
             }
 
-            var mod = (int)(waitcode % 3600);
+            var mod = (int)(seconds % 3600);
             var min = mod / 60;
             if (min > 0 || hour > 0)
             {
