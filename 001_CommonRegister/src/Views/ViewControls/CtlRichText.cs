@@ -31,14 +31,14 @@ namespace CommonRegister.Views.ViewControls
         public CtlRichText()
         {
             // The handler is removed before it is added so it stays attached only once.
-            Loaded -= new RoutedEventHandler(RichText_Loaded);
-            Loaded += new RoutedEventHandler(RichText_Loaded);
+            Loaded -= RichText_Loaded;
+            Loaded += RichText_Loaded;
         }
 
         private void RichText_Loaded(object sender, RoutedEventArgs e)
         {
-            MouseLeftButtonDown -= new MouseButtonEventHandler(RichText_MouseLeftButtonDown);
-            MouseLeftButtonDown += new MouseButtonEventHandler(RichText_MouseLeftButtonDown);
+            MouseLeftButtonDown -= RichText_MouseLeftButtonDown;
+            MouseLeftButtonDown += RichText_MouseLeftButtonDown;
 
             // Text is copied from DecorationText only when Text has no binding, so a binding on
             // Text wins.

@@ -41,8 +41,8 @@ namespace CommonRegister.Views.ViewControls
             // The collection is created per instance. A default in the property metadata would be
             // one collection shared by every instance.
             RichTexts = new RichTextCollection();
-            Loaded -= new RoutedEventHandler(RichTextBlock_Loaded);
-            Loaded += new RoutedEventHandler(RichTextBlock_Loaded);
+            Loaded -= RichTextBlock_Loaded;
+            Loaded += RichTextBlock_Loaded;
         }
 
         /// <summary>
@@ -55,8 +55,8 @@ namespace CommonRegister.Views.ViewControls
             {
                 foreach (var richText in RichTexts)
                 {
-                    richText.DecorationTextChangedEvent -= new EventHandler(RichTexts_DecorationTextChangedEvent);
-                    richText.DecorationTextChangedEvent += new EventHandler(RichTexts_DecorationTextChangedEvent);
+                    richText.DecorationTextChangedEvent -= RichTexts_DecorationTextChangedEvent;
+                    richText.DecorationTextChangedEvent += RichTexts_DecorationTextChangedEvent;
                 }
             }
             GenerateText();

@@ -24,7 +24,7 @@ namespace CommonRegister.Views.ViewControls
         {
             // System.Timers.Timer raises Elapsed off the UI thread, so each tick goes through
             // SetWaitTime, which moves the work onto the UI thread.
-            _timer.Elapsed += new ElapsedEventHandler(Timer_Elapsed);
+            _timer.Elapsed += Timer_Elapsed;
             _timer.Interval = 1000;
         }
 

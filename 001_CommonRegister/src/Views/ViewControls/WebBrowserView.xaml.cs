@@ -19,8 +19,8 @@ namespace CommonRegister.Views.ViewControls
 
             browser.ObjectForScripting = objForScript;
 
-            browser.Navigated += new System.Windows.Navigation.NavigatedEventHandler(Browser_Navigated);
-            browser.LoadCompleted += new System.Windows.Navigation.LoadCompletedEventHandler(Browser_LoadCompleted);
+            browser.Navigated += Browser_Navigated;
+            browser.LoadCompleted += Browser_LoadCompleted;
         }
 
         public override void OpenUrl(string url)
