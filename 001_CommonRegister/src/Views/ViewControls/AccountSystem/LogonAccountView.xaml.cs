@@ -77,15 +77,15 @@ namespace CommonRegister.Views.ViewControls.AccountSystem
         {
             // Leading and trailing spaces are trimmed before the check, matching the trimmed value
             // sent to Logon.
-            int iresult = ViewHelper.CheckPassword(cpb_password.Password.Trim(), "");
+            int result = ViewHelper.CheckPassword(cpb_password.Password.Trim(), "");
 
-            ViewHelper.SetErrorState(cpb_password, txtpswError, (EnumResultType)iresult, true, EnumResultType.PasswordEmpty, EnumResultType.PasswordInputError);
+            ViewHelper.SetErrorState(cpb_password, txtpswError, (EnumResultType)result, true, EnumResultType.PasswordEmpty, EnumResultType.PasswordInputError);
         }
 
         private void TxtEmail_LostFocus(object sender, RoutedEventArgs e)
         {
-            int iresult = ViewHelper.CheckEmail(txtEmail.Text.Trim());
-            ViewHelper.SetErrorState(txtEmail, txtEmailError, (EnumResultType)iresult, true, EnumResultType.EmailEmpty, EnumResultType.EmailInputError);
+            int result = ViewHelper.CheckEmail(txtEmail.Text.Trim());
+            ViewHelper.SetErrorState(txtEmail, txtEmailError, (EnumResultType)result, true, EnumResultType.EmailEmpty, EnumResultType.EmailInputError);
         }
 
         private void Text_Changed(object sender, RoutedEventArgs e)
@@ -139,13 +139,11 @@ namespace CommonRegister.Views.ViewControls.AccountSystem
 
         private void View_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            string vH = (sender as ViewControlBase).ActualHeight.ToString();
-            string gH = gridContent.ActualHeight.ToString();
-            LogHelper.WriteLog($"viewControl Height: {vH}");
-            LogHelper.WriteLog($"gridContent Height: {gH}");
+            LogHelper.WriteLog($"viewControl Height: {(sender as ViewControlBase).ActualHeight}");
+            LogHelper.WriteLog($"gridContent Height: {gridContent.ActualHeight}");
         }
 
-        internal override void OnViewShowResult(EnumResultType iresult, ViewDataBase operateResultInfo)
+        internal override void OnViewShowResult(EnumResultType result, ViewDataBase operateResultInfo)
         {
             // Results belonging to other view data are ignored, and so are results of a sign-out.
             if (operateResultInfo != this._vm.ViewData)
@@ -162,7 +160,7 @@ namespace CommonRegister.Views.ViewControls.AccountSystem
             Text_Changed(null, null);
 
 
-            if (iresult == EnumResultType.Success)
+            if (result == EnumResultType.Success)
             {
                 sw.Stop();
                 // Milliseconds are converted to seconds and sent with two decimals; for example,
@@ -173,28 +171,28 @@ namespace CommonRegister.Views.ViewControls.AccountSystem
             else
             {
 
-                CommonUrlAction.OnGACollect("Login", "LoginFail", iresult.ToString());
+                CommonUrlAction.OnGACollect("Login", "LoginFail", result.ToString());
             }
 
-            if (iresult == EnumResultType.Success)
+            if (result == EnumResultType.Success)
             {
                 RegisterWithoutWrapperHelper.ShowLogonResultView(true);
                 return;
             }
 
             // A network error shows only a toast and leaves the field errors untouched.
-            if (iresult == EnumResultType.NetworkError)
+            if (result == EnumResultType.NetworkError)
             {
                 pop.Show(IconType.Failed, ViewHelper.GetResource("ComRg_Text_Network_error_please_try_again_later"));
                 return;
             }
             // 传值数组
-            ViewHelper.SetErrorState(txtEmail, txtEmailError, iresult, true,
+            ViewHelper.SetErrorState(txtEmail, txtEmailError, result, true,
                 EnumResultType.EmailEmpty, EnumResultType.EmailInputError, EnumResultType.EmailNotExist);
 
             // Results already shown on a field are excluded from the server error line, so each
             // error appears in only one place.
-            txtServerError.Text = ViewHelper.GetErrorString(iresult, false,
+            txtServerError.Text = ViewHelper.GetErrorString(result, false,
                             EnumResultType.PasswordEmpty, EnumResultType.PasswordInputError, EnumResultType.EmailEmpty,
                             EnumResultType.EmailInputError, EnumResultType.EmailNotExist);
         }
