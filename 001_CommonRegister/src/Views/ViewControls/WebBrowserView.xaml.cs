@@ -49,8 +49,7 @@ namespace CommonRegister.Views.ViewControls
         {
             this.Dispatcher.Invoke(new Action(() =>
             {
-                var doc = this.browser.Document;
-                dynamic htmlDoc = doc;
+                dynamic htmlDoc = this.browser.Document;
                 // Shows the error state when there is no HTML document or when the page title
                 // equals one of the two error-page titles listed.
                 if (htmlDoc == null || htmlDoc.nameProp == "无法访问此页" || htmlDoc.nameProp == "导航已取消")

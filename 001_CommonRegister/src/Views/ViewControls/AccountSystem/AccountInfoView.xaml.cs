@@ -53,7 +53,7 @@ namespace CommonRegister.Views.ViewControls.AccountSystem
             }
             catch (Exception e)
             {
-                LogHelper.WriteLog($"GetZendeLioPermissions Error, Error info: {e}",new object[] { });
+                LogHelper.WriteLog($"GetZendeLioPermissions Error, Error info: {e}");
             }
         }
 
