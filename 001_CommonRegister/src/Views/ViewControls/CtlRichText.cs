@@ -62,9 +62,9 @@ namespace CommonRegister.Views.ViewControls
         /// <summary>
         /// Coercion turns null into an empty string, so DecorationText is never null.
         /// </summary>
-        private static object CoerceText(DependencyObject d, object obj)
+        private static object CoerceText(DependencyObject d, object baseValue)
         {
-            return obj ?? string.Empty;
+            return baseValue ?? string.Empty;
         }
 
         private static void OnDecorationTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
