@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Input;
@@ -32,14 +31,14 @@ namespace CommonRegister.Views.ViewControls
         public CtlRichText()
         {
             // The handler is removed before it is added so it stays attached only once.
-            Loaded -= new RoutedEventHandler(RichText_Loaded);
-            Loaded += new RoutedEventHandler(RichText_Loaded);
+            Loaded -= RichText_Loaded;
+            Loaded += RichText_Loaded;
         }
 
         private void RichText_Loaded(object sender, RoutedEventArgs e)
         {
-            MouseLeftButtonDown -= new MouseButtonEventHandler(RichText_MouseLeftButtonDown);
-            MouseLeftButtonDown += new MouseButtonEventHandler(RichText_MouseLeftButtonDown);
+            MouseLeftButtonDown -= RichText_MouseLeftButtonDown;
+            MouseLeftButtonDown += RichText_MouseLeftButtonDown;
 
             // Text is copied from DecorationText only when Text has no binding, so a binding on
             // Text wins.
@@ -63,9 +62,9 @@ namespace CommonRegister.Views.ViewControls
         /// <summary>
         /// Coercion turns null into an empty string, so DecorationText is never null.
         /// </summary>
-        private static object CoerceText(DependencyObject d, object obj)
+        private static object CoerceText(DependencyObject d, object baseValue)
         {
-            return obj ?? string.Empty;
+            return baseValue ?? string.Empty;
         }
 
         private static void OnDecorationTextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -1,7 +1,5 @@
-using CommonRegister.Models.HttpJsons;
 using System;
 using System.Windows;
-using System.Windows.Controls;
 
 namespace CommonRegister.Views.ViewControls
 {
@@ -21,8 +19,8 @@ namespace CommonRegister.Views.ViewControls
 
             browser.ObjectForScripting = objForScript;
 
-            browser.Navigated += new System.Windows.Navigation.NavigatedEventHandler(Browser_Navigated);
-            browser.LoadCompleted += new System.Windows.Navigation.LoadCompletedEventHandler(Browser_LoadCompleted);
+            browser.Navigated += Browser_Navigated;
+            browser.LoadCompleted += Browser_LoadCompleted;
         }
 
         public override void OpenUrl(string url)
@@ -51,8 +49,7 @@ namespace CommonRegister.Views.ViewControls
         {
             this.Dispatcher.Invoke(new Action(() =>
             {
-                var doc = this.browser.Document;
-                dynamic htmlDoc = doc;
+                dynamic htmlDoc = this.browser.Document;
                 // Shows the error state when there is no HTML document or when the page title
                 // equals one of the two error-page titles listed.
                 if (htmlDoc == null || htmlDoc.nameProp == "无法访问此页" || htmlDoc.nameProp == "导航已取消")

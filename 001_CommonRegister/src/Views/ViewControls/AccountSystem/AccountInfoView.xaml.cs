@@ -4,7 +4,6 @@ using CommonRegister.Models.HttpJsons;
 using CommonRegister.ViewModels.NewRegister;
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
 using CommonRegister.Models;
 
@@ -54,7 +53,7 @@ namespace CommonRegister.Views.ViewControls.AccountSystem
             }
             catch (Exception e)
             {
-                LogHelper.WriteLog($"GetZendeLioPermissions Error, Error info: {e}",new object[] { });
+                LogHelper.WriteLog($"GetZendeLioPermissions Error, Error info: {e}");
             }
         }
 
