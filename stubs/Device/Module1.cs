@@ -1,5 +1,5 @@
-// Stand-in for the native (C++/CLI) device layer under the repair service (002) and the Android
-// device service (004): the global functions that they call as Module1, the native
+// Stand-in for the native (C++/CLI) device layer under the repair service (RepairService) and the Android
+// device service (DeviceService): the global functions that they call as Module1, the native
 // structs and enums they pass, and the MSVC std::wstring / std::string layouts that StringConverter
 // reads. It drives no adb, fastboot, USB or repair engine: it answers from the one simulated phone
 // (SimulatedPhone).

@@ -30,7 +30,7 @@ namespace DeviceService
 
         ENUM_DEVICE_STATE_FASTBOOT,
 
-        // The names the program (005) uses for the same states.
+        // The names the program (ReibootForAndroid) uses for the same states.
         Normal = ENUM_DEVICE_STATE_NORMAL,
         ADB = ENUM_DEVICE_STATE_NORMAL,
         DEVICE = ENUM_DEVICE_STATE_NORMAL,
